@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Scene that handles the next and previous buttons.
+/// </summary>
+public interface IUIScene {
+
+    void OnBtnNext();
+
+    void OnBtnPrev();
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+#if UNITY_EDITOR
+using UnityEditor;
+#endif
+
+namespace tk2dRuntime
+{
+	public interface ISpriteCollectionForceBuild
+	{
+		bool UsesSpriteCollection(tk2dSpriteCollectionData spriteCollection);
+		void ForceBuild();
+	}
+}
