@@ -302,6 +302,10 @@ namespace DiceClient {
         ERR_BS_ITEMCARD_ID = 131,
         ERR_BS_DATA_ITEMCARD = 132,
 
+        // Not in the first commit's table: named by GameServerProxy.NetError, numbered here in a free slot.
+        ERR_BC_CHANGE_PLAY_TURN = 140,          // the turn moved on: a pending ordering-card pick is dropped
+        ERR_BATTLE_SET_BIGWIN_DELAY = 141,      // ignored by the client
+
         ERR_BS_BATTLE_RESULT_DB = 200,
         ERR_BS_CPPCONN = 201,               // 대전 서버의 DB 커넥터
 
@@ -841,6 +845,11 @@ namespace DiceClient {
         MoveToOutside		= 33,	// 바깥으로 이동
         EvadeAttack			= 34,	// 이동 시 회피
         MoveBack3			= 35,	// 3칸 뒤로
+
+        // Not in the first commit's table: named by BasePlayScene.OnUseMoveSkill, numbered here after the last type.
+        RangedAttackInfantry	= 36,
+        LeapAttackInfantry		= 37,
+        ScopeAttackInfantry		= 38,
     }
 
     /// <summary>
@@ -943,6 +952,7 @@ namespace DiceClient {
     public enum eTargetSelect {
         None = 0,
         Pawn = 1,
+        Mine = 2,       // Player.ActionAfterMoveChanceCard: demining with no node to pick
     }
 
     public enum eShowItemCardType {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System;
 using DG.Tweening;
 
-using ChannelTable;
+using static ChannelTable;
 
 // Battle Scene
 
@@ -12,6 +12,14 @@ namespace DiceClient
 {
 	public abstract class BasePlayScene : MonoSingleton<BasePlayScene>
 	{
+	// Dice.cs places a die by its slot and a centre throw by its owner's index.
+	public enum eDiceSlotIndex
+	{
+		Left = 0,
+		Right = 1,
+		Center = 2,
+	}
+
 	protected List<Player> listPlayer = new List<Player>();
 	protected List<Carriage> listCarriage = new List<Carriage>();
 
@@ -164,7 +172,7 @@ namespace DiceClient
 		{
 			mapId = 1; // 지도 정보 비정상시 하드코딩
 		}
-		Map.Param param = MonoSingleton<GameMgr>.Instance.GameTableData.ChannelData.FindMap(mapId);
+		ChannelTable.Map.Param param = MonoSingleton<GameMgr>.Instance.GameTableData.ChannelData.FindMap(mapId);
 		mapName = param.MapModel;
 
 		// Fog settings are global to the scene, so they are switched off explicitly when the map
@@ -277,7 +285,7 @@ namespace DiceClient
 			{
 				// 로컬 Replay, 연결이 끊김
 				MonoSingleton<UIMgr>.Instance.EnableRootDisable(false);
-				MonoSingleton<UIMgr>.Instance.ShowPopup(UIPopup.eType.OK, UIPopup.eMsgType.Warn, NJGLocalization.Get("ui_disconnect_reenter"), ServerProxyMgr.EnterTitleScene, null);
+				MonoSingleton<UIMgr>.Instance.ShowPopup(UIPopup.eType.OnlyOk, UIPopup.eMsgType.Warning, NJGLocalization.Get("ui_disconnect_reenter"), ServerProxyMgr.EnterTitleScene, null);
 				return;
 			}
 			else
@@ -301,9 +309,9 @@ namespace DiceClient
 		{
 			SetBoard();
 
-			// In the tutorial, steps before ReTurn play the map intro. Later steps skip the intro
+			// In the tutorial, steps before FirstPlayTutorial_End play the map intro. Later steps skip the intro
 			// and go straight to the next state.
-			if (MonoSingleton<GameMgr>.Instance.MainTutorial < ETutorialMain.ReTurn)
+			if (MonoSingleton<GameMgr>.Instance.MainTutorial < GameMgr.eMainTutorial.FirstPlayTutorial_End)
 			{
 				InitIntro();
 				StartCoroutine(MapIntro());
@@ -916,7 +924,7 @@ namespace DiceClient
 			return;
 		}
 
-		if (onGADeathSkill.skillIndex == (int)eSkillType.RangeAttack)
+		if (onGADeathSkill.skillIndex == (int)eSkillType.RangedAttack)
 		{
 			RangeAttackCarriage(onGADeathSkill);
 		}
@@ -1375,7 +1383,7 @@ namespace DiceClient
 
 		// The dice item buff is checked first because its bufValue is a dice buff type, not a turn
 		// count.
-		if (onGASetPlayerBuf.playerBufType == (int)ePlayerBufType.UseDiceItem) {
+		if (onGASetPlayerBuf.playerBufType == (int)ePlayerBufType.DiceBufType) {
 			player.SetItemCardDiceBufType((ePlayerDiceBufType)onGASetPlayerBuf.bufValue);
 		}else{
 			switch ((ePlayerBufType)onGASetPlayerBuf.playerBufType)

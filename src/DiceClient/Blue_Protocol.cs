@@ -997,6 +997,15 @@ namespace DiceClient
 		AniEventEditor = 31
 	}
 
+	/// <summary>
+	/// SkillTable.Base.Param.Reaction: None means the skill needs no answer from the board, so its
+	/// use ends when the effect ends (Pawn.OnUseSkill).
+	/// </summary>
+	public enum eReaction
+	{
+		None
+	}
+
 	public enum eLocalNotification
 	{
 		/// <summary>

@@ -929,7 +929,7 @@ public class Board : MonoSingleton<Board>
 	{
 		for (int i = 0; i < allNode.Length; i++)
 		{
-			DiceClient.Helper.SetLayer(allNode[i].gameObject, (int)Layer.NODE, true);
+			DiceClient.Helper.SetLayer(allNode[i].gameObject, (int)eLayer.Node, true);
 		}
 	}
 

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using MELNEDOR;
 using UnityEngine;
 
 namespace DiceClient
@@ -48,7 +47,7 @@ namespace DiceClient
 
 			gameObject.SetActive(true);
 
-			lbBoxName.text = MELNEDORLocalization.GetBold(boxData.Name);
+			lbBoxName.text = NJGLocalization.GetBold(boxData.Name);
 			spBoxIcon.spriteName = boxData.Icon;
 
 			// One gem per started 6 units of OpenTime. For example, 13 gives ceil(2.17) = 3.
@@ -58,7 +57,7 @@ namespace DiceClient
 
 			// The price is shown in the warning colour when the player cannot afford it, but it is
 			// still shown.
-			if (!MonoSingleton<GameMgr>.Instance.MyInfo.IsEnoughPrice((int)eMoneyType.DIA, opendPrice, false))
+			if (!MonoSingleton<GameMgr>.Instance.MyInfo.IsEnoughPrice((int)PriceType.Dia, opendPrice, false))
 				lbDiaCount.color = Helper.WarningColor;
 			else
 				lbDiaCount.color = Color.white;

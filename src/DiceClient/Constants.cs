@@ -86,6 +86,8 @@ namespace DiceClient
 		public static byte	PLAYER_NUM = 3;		// 일반 플레이어 수 - 플레이어랑 봇2
 		public static int	MAX_PAWN_COUNT = 3;	// 캐릭터 장수
 
+		public const int	LAST_ROOT_NODE = 19;		// the last node of the outer loop before the root (Board line 3 ends at 19)
+
 		public static int	MAX_MOVABLE_NODE_NUM = 4;	// 이동 가능 갈래 수 - 추후 상황에 따라 수정 가능...
 		public static int	MAX_DICE_COUNT = 3;			// 사용할 주사위 개수
 		/// <summary>

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Umeng;
-using Dice;
 
 namespace DiceClient
 {
@@ -76,20 +75,20 @@ namespace DiceClient
                         // The shop item is found by index, and its material then decides whether
                         // it is a card or a die.
                         MaterialTable.Base.Param cMaterialInfo = MonoSingleton<GameMgr>.Instance.GameTableData.GetMaterial(cItemInfo.ItemIndex);
-                        Dice.GoodsType cType = MonoSingleton<GameMgr>.Instance.GameTableData.GetCardType(cMaterialInfo.Index);
+                        GoodsType cType = MonoSingleton<GameMgr>.Instance.GameTableData.GetCardType(cMaterialInfo.Index);
                         CharacterTable.Base.Param cCharacterInfo = null;
 
                         switch (cType)
                         {
                             // Cards are reported under the plain index, so index 12 becomes "12".
-                            case Dice.GoodsType.Character:
+                            case GoodsType.Character:
                                 //卡片用索引
                                 //这样能和骰子区分开来
                                 GA.Buy("" + index.ToString(), amount, NeedInputPrice);
                                 break;
 
                             // Dice get a "1" in front, so index 12 becomes "112".
-                            case Dice.GoodsType.Dice:
+                            case GoodsType.Dice:
                                 //骰子用"1"+索引
                                 //这样统计能区分开骰子的信息
                                 GA.Buy("1" + index.ToString(), amount, NeedInputPrice);

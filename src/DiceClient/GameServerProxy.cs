@@ -839,7 +839,7 @@ namespace DiceClient
         public void ReqSelectOrderingCard(sbyte slot)
         {
             Packet packet = new Packet();
-            packet.Push((ushort)eNetMessageID.MSG_BS_ASK_SELECT_ORDERING_CARD);
+            packet.Push((ushort)eNetMessageID.MSG_BS_SELECT_ORDERING_CARD);
 
             sReqSelectOrderingCard sReqSelectOrderingCard = new sReqSelectOrderingCard();
             sReqSelectOrderingCard.cardSlot = slot;
@@ -1117,7 +1117,7 @@ namespace DiceClient
 
         // 1551
         // 1571
-        public void ReqUseChanceCard(bool before, int chanceCardId, sbyte targetPlayerSlot, sbyte targetCarriageIndex, sbyte targetNodeId, sbyte myCarriageIndex, bool unlock)
+        public void ReqUseChanceCard(bool before, int chanceCardId, sbyte targetPlayerSlot, sbyte targetCarriageIndex, sbyte targetNodeId, sbyte myCarriageIndex, bool unlock = true)
         {
             Packet packet = new Packet();
             if(before)
@@ -1330,11 +1330,11 @@ namespace DiceClient
             }
         }
 
-        // GS MSG_BS_ANWSER_USE_KEEPBUFSLOT = 1591
+        // GS MSG_BS_USE_KEEPBUFSLOT = 1591
         public void ReqUseKeepCard(sbyte keepCardSlot, int askUseBufIndex)
         {
             Packet packet = new Packet();
-            packet.Push((ushort)eNetMessageID.MSG_BS_ANWSER_USE_KEEPBUFSLOT);
+            packet.Push((ushort)eNetMessageID.MSG_BS_USE_KEEPBUFSLOT);
             sReqUseKeepBufSlot sData;
             sData.keepBufSlot = keepCardSlot;
             sData.askUseKeepBufIndex = askUseBufIndex;
@@ -1368,14 +1368,14 @@ namespace DiceClient
         #endregion
 
         #region SKILL : REQ/UP
-        // GS MSG_BS_ASK_USE_SKILL = 1530
+        // GS MSG_BS_USE_SKILL = 1530
         public void ReqUseSkill(int skillIndex, sbyte pawnSlot, sbyte targetPlayerSlot, sbyte targetPawnSlot, sbyte targetNodeId)
         {
             // This stays true until MSG_BS_ON_USE_SKILL arrives. Item-card use is refused while it
             // is set.
             RequestingUseSkill = true;
             Packet packet = new Packet();
-            packet.Push((ushort)eNetMessageID.MSG_BS_ASK_USE_SKILL);
+            packet.Push((ushort)eNetMessageID.MSG_BS_USE_SKILL);
 
             sReqUseSkill sReqUseSkill = new sReqUseSkill();
             sReqUseSkill.skillIndex = skillIndex;
@@ -1483,7 +1483,7 @@ namespace DiceClient
             // This sets the same pending flag as skill use. It is cleared by the discard reply.
             RequestingUseSkill = true;
             Packet packet = new Packet();
-            packet.Push((ushort)eNetMessageID.MSG_BS_REQ_DISCARD_ITEMCARD);
+            packet.Push((ushort)eNetMessageID.MSG_BS_DISCARD_ITEMCARD);
             sReqDiscardItemCard sData;
             sData.itemCardId = itemCardId;
 
@@ -1506,7 +1506,7 @@ namespace DiceClient
         }
 
         // 1534
-        public void ReqUseItemCard(int itemCardId, sbyte target)
+        public void ReqUseItemCard(int itemCardId, sbyte target = -1)
         {
             // Only one request is allowed in flight: a skill, discard or item use must be answered
             // before another item card is sent.
@@ -1517,7 +1517,7 @@ namespace DiceClient
 
             RequestingUseSkill = true;
             Packet packet = new Packet();
-            packet.Push((ushort)eNetMessageID.MSG_BS_REQ_USE_ITEMCARD);
+            packet.Push((ushort)eNetMessageID.MSG_BS_USE_ITEMCARD);
             sReqUseItemCard sData;
             sData.itemCardId = itemCardId;
             sData.target = target;

@@ -20,7 +20,7 @@ namespace DiceClient
             gameObject.SetActive(active);
         }
 
-        public void SetText(string text, Color color, bool followParentTail, float height)
+        public void SetText(string text, Color color, bool followParentTail, float height = 0f)
         {
             // Text is ignored until Parent is assigned, so call order matters: set Parent first,
             // then SetText.

@@ -50,7 +50,7 @@ namespace DiceClient
         {
             callback = null;
         }
-        public void Register(System.Func<int, int, IEnumerator> func, int arg1, int arg2)
+        public void Register(System.Func<int, int, IEnumerator> func, int arg1 = 0, int arg2 = 0)
         {
             sLoadFunc DummyLoadFunc = new sLoadFunc(func, arg1, arg2);
             listLoadFunc.Add(DummyLoadFunc);

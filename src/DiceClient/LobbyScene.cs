@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using DiceClient;
-using CoreBackEnd.COMMAND;
 using System.Collections.Generic;
 
 namespace DiceClient

@@ -9,10 +9,8 @@ using System.IO;
 using System.Linq;
 using System.Text;
 
-using DiceTable;
+using static DiceTable;
 
-using DiceClient.Res;
-using DiceClient.Req;
 
 namespace DiceClient
 {
@@ -296,7 +294,7 @@ namespace DiceClient
             string msg = NJGLocalization.Get("ui_disconnect_relogin");
             MonoSingleton<UIMgr>.Instance.ShowProgess(false);
             MonoSingleton<UIMgr>.Instance.EnableRootDisable(false);
-            MonoSingleton<UIMgr>.Instance.ShowPopup(UIPopup.eType.CloseOnly, UIPopup.eMsgType.NotCancelable, msg, ServerProxyMgr.EnterTitleScene, null);
+            MonoSingleton<UIMgr>.Instance.ShowPopup(UIPopup.eType.OnlyOk, UIPopup.eMsgType.Error, msg, ServerProxyMgr.EnterTitleScene, null);
         }
         #endregion DUPLICATE_USER
 
@@ -365,7 +363,7 @@ namespace DiceClient
                 // failure ends in a non-cancelable popup that leads back to the title scene.
                 string msg = string.Empty + (eNetErrorCode)resWSAuth.errorCode;
                 MonoSingleton<UIMgr>.Instance.EnableRootDisable(false);
-                MonoSingleton<UIMgr>.Instance.ShowPopup(UIPopup.eType.CloseOnly, UIPopup.eMsgType.NotCancelable, msg, ServerProxyMgr.EnterTitleScene, null);
+                MonoSingleton<UIMgr>.Instance.ShowPopup(UIPopup.eType.OnlyOk, UIPopup.eMsgType.Error, msg, ServerProxyMgr.EnterTitleScene, null);
             }
         }
         #endregion WS_AUTH
@@ -519,7 +517,7 @@ namespace DiceClient
                 #region Error
                 string str = ((eNetErrorCode)resUserInfo.errorCode).ToString();
                 MonoSingleton<UIMgr>.Instance.EnableRootDisable(false);
-                MonoSingleton<UIMgr>.Instance.ShowPopup(UIPopup.eType.CloseOnly, UIPopup.eMsgType.NotCancelable, str, ServerProxyMgr.EnterTitleScene);
+                MonoSingleton<UIMgr>.Instance.ShowPopup(UIPopup.eType.OnlyOk, UIPopup.eMsgType.Error, str, ServerProxyMgr.EnterTitleScene);
                 yield break;   
                 #endregion Error
             }
@@ -849,7 +847,7 @@ namespace DiceClient
 
             ResCharacterLvUp v = new ResCharacterLvUp();
             v.errorCode = Helper.ReadUShort(br);
-            v.req = Helper.ReadStruct<Req.ReqCharacterLvUp>(br);
+            v.req = Helper.ReadStruct<ReqCharacterLvUp>(br);
 
             if (v.errorCode == 0)
             {
@@ -1360,7 +1358,7 @@ namespace DiceClient
         {
             ResTimeBoxOpen v = new ResTimeBoxOpen();
             v.errorCode = (ushort)br.ReadInt16();
-            v.req = Helper.ReadStruct<Req.ReqTimeBoxOpen>(br);
+            v.req = Helper.ReadStruct<ReqTimeBoxOpen>(br);
 
             if (v.errorCode == 0)
             {
@@ -2962,7 +2960,7 @@ namespace DiceClient
         {
             MonoSingleton<UIMgr>.Instance.ShowProgess(true);
 
-            Req.ReqBlueVipRewardRedeem v = new Req.ReqBlueVipRewardRedeem();
+            ReqBlueVipRewardRedeem v = new ReqBlueVipRewardRedeem();
             // vipLevel is always sent as 0.
             v.vipLevel = 0; // sent but not use for now.
 

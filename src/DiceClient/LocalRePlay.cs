@@ -143,7 +143,7 @@ namespace DiceClient
         {
         }
 
-        public void StampLog(Type type, string eventID, byte[] data)
+        public void StampLog(Type type, string eventID, byte[] data = null)
         {
         }
 

@@ -103,7 +103,7 @@ namespace DiceClient
             return go;
         }
 
-        public List<GameObject> GetObject(string name, int count, bool inactive)
+        public List<GameObject> GetObject(string name, int count, bool inactive = true)
         {
             if (!dicPool.ContainsKey(name))
                 return null;
@@ -125,7 +125,7 @@ namespace DiceClient
             return list;
         }
 
-        public List<GameObject> GetAllObject(string name, bool inactive)
+        public List<GameObject> GetAllObject(string name, bool inactive = true)
         {
             if (!dicPool.ContainsKey(name))
                 return null;

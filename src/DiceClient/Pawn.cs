@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using GamePacket;
 
 namespace DiceClient
 {
@@ -494,14 +493,14 @@ namespace DiceClient
         }
 
         // 이동 가능한지 체크 (움직일 수 있는지 체크)
-        public bool IsNoMovement(bool checkActive)
+        public bool IsNoMovement(bool nonActive)
         {
             if (CombineState == eCombineState.Child || State == eState.Complete || remainNoMovementTurn > 0)
             {
                 return true;
             }
             // 마지막 칸에 위치할 때는 이동할 수 없어야 함
-            if (checkActive == true && IsActive() == false)
+            if (nonActive == true && IsActive() == false)
             {
                 return true;
             }
@@ -1181,7 +1180,7 @@ namespace DiceClient
             Active(false);
         }
 
-        public void StepOnMine(bool deminingOnly)
+        public void StepOnMine(bool deminingOnly = false)
         {
             positionData.CurNode.StepOnMine(this, deminingOnly);
         }
@@ -1190,7 +1189,7 @@ namespace DiceClient
         /// Returns the length of the win animation so callers can wait for it. The poison and blood
         /// effects are cleared only when the game ends.
         /// </summary>
-        public float Win(bool endGame)
+        public float Win(bool endGame = false)
         {
             if (this.flag != null)
             {
@@ -1310,7 +1309,7 @@ namespace DiceClient
         /// Stores the callback to be called once from OnHit; a second Hit before OnHit replaces it.
         /// Returns the length of the hit animation.
         /// </summary>
-        public float Hit(Callback callback)
+        public float Hit(Callback callback = null)
         {
             float delay = aniEvent.PlayAni(eAnimation.Hit);
 
@@ -1788,7 +1787,7 @@ namespace DiceClient
                 MonoSingleton<ServerProxyMgr>.Instance.GameServerProxy.ReqUseSkill(ParamSkill.Index, (sbyte)this.Index, (sbyte)Owner.Slot, (sbyte)this.Index, -2);
                 MonoSingleton<CameraController>.Instance.ZoomOut();
             }
-            else if (ParamSkill.SkillType == (int)eSkillType.NoMovement)
+            else if (ParamSkill.SkillType == (int)eSkillType.Net)
             {
                 Owner.PrepareNoMovement(Player.eSelectPawnState.Opponent, this);
             }
@@ -1812,7 +1811,7 @@ namespace DiceClient
             {
                 Owner.PrepareSelectPlayer(this, "play_select_player");
             }
-            else if (ParamSkill.SkillType == (int)eSkillType.InstallNode)
+            else if (ParamSkill.SkillType == (int)eSkillType.Flypaper)
             {
                 Owner.PrepareInstallNode(this);
             }
@@ -1954,7 +1953,7 @@ namespace DiceClient
             }
             else if (ParamSkill.SkillType == (int)eSkillType.RangedAttack ||
                      ParamSkill.SkillType == (int)eSkillType.LeapAttack ||
-                     ParamSkill.SkillType == (int)eSkillType.NoMovement)
+                     ParamSkill.SkillType == (int)eSkillType.Net)
             {
                 List<Pawn> findPawns = Owner.FindActivePawns(Player.eSelectPawnState.Opponent, null);
                 if (findPawns != null && findPawns.Count > 0)
@@ -1962,7 +1961,7 @@ namespace DiceClient
                     activate = true;
                 }
             }
-            else if (ParamSkill.SkillType == (int)eSkillType.InstallNode)
+            else if (ParamSkill.SkillType == (int)eSkillType.Flypaper)
             {
                 if (MonoSingleton<Board>.Instance.HasEmptyNode())
                 {

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
-using Tellatro;
 
 namespace DiceClient
 {
@@ -3246,7 +3245,7 @@ namespace DiceClient
             if (chanceCardData == null)
                 return false;
 
-            if (chanceCardData == null || chanceCardData.Condition != (int)eCondition.EndMove)
+            if (chanceCardData == null || chanceCardData.Condition != (int)eCondition.AfterMove)
                 return false;
 
             if (chanceCardData.Action == (int)eAction.InstallMine || chanceCardData.Action == (int)eAction.InstallSpring)
@@ -3263,7 +3262,7 @@ namespace DiceClient
             }
             else
             {
-                if (chanceCardData.TargetSelect == (int)eCardTargetType.Mine)
+                if (chanceCardData.TargetSelect == (int)eTargetSelect.Mine)
                 {
                     MonoSingleton<ServerProxyMgr>.Instance.GameServerProxy.ReqUseChanceCard(true, chanceCardId, (sbyte)Slot, -1, -1, -1);
                 }
@@ -3688,9 +3687,9 @@ namespace DiceClient
         {
             AskUseBufIndex = askUseBufIndex;
 
-            if (bufSlot == (int)eKeepCardSlotType.Defence)
+            if (bufSlot == (int)eKeepCard.Evade)
             {
-                UIShowDefenceCardPopup((int)eKeepCardSlotType.Defence, 19);
+                UIShowDefenceCardPopup((int)eKeepCard.Evade, 19);
             }
         }
 
@@ -5603,7 +5602,7 @@ namespace DiceClient
             return false;
         }
 
-        public void SetUIPawnCardPosition(Pawn pawn, Vector3 posBeforeBackToRoot, bool complete, bool intro)
+        public void SetUIPawnCardPosition(Pawn pawn, Vector3 posBeforeBackToRoot, bool complete, bool intro = false)
         {
             Vector3 uiPos = Helper.GetUIPosFrom3DPos(posBeforeBackToRoot);
             uiPlayerInfo.SetPawnCardPosition(pawn.Index, uiPos);
@@ -5727,8 +5726,8 @@ namespace DiceClient
                     listPath[i].transform.localPosition.z);
             }
 
-            // Duration grows with the path. Example: 6 nodes give 6 × MOVE_DELAY.
-            EffShortCutDuration = listPath.Count * Constants.MOVE_DELAY;
+            // Duration grows with the path. Example: 6 nodes give 6 × MOVE_DURATION.
+            EffShortCutDuration = listPath.Count * Constants.MOVE_DURATION;
             MoveEffShortcut(posArray);
         }
         
@@ -5825,7 +5824,7 @@ namespace DiceClient
                 listPath.Add(MonoSingleton<Board>.Instance.rootNode);
             }
 
-            EffShortCutDuration = listPath.Count * Constants.MOVE_DELAY;
+            EffShortCutDuration = listPath.Count * Constants.MOVE_DURATION;
             
             navi.ShowNavi(listPath, new Color(0.95f, 0.36f, 0.35f));
             

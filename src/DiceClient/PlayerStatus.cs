@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
-using CharacterTable;
-using DiceTable;
+using static CharacterTable;
+using static DiceTable;
 
 namespace DiceClient
 {

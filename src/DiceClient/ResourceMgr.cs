@@ -49,7 +49,7 @@ namespace DiceClient
         public Object LoadFromAssetBundle(string bundleName, string path)
         {
             Config.eResLoadType resType = MonoSingleton<AppMgr>.Instance.GetResLoadType();
-            if (resType == Config.eResLoadType.Resource)
+            if (resType == Config.eResLoadType.Folder)
             {
                 // In Resource mode nothing comes from bundles, so callers get null and must handle
                 // it.
@@ -66,10 +66,15 @@ namespace DiceClient
             return null;
         }
 
+        public T LoadFromAssetBundle<T>(string bundleName, string path) where T : Object
+        {
+            return LoadFromAssetBundle(bundleName, path) as T;
+        }
+
         public Object[] LoadFromAssetBundleAll(string bundleName)
         {
             Config.eResLoadType resType = MonoSingleton<AppMgr>.Instance.GetResLoadType();
-            if (resType == Config.eResLoadType.Resource)
+            if (resType == Config.eResLoadType.Folder)
             {
                 return null;
             }
@@ -163,7 +168,7 @@ namespace DiceClient
             return Object.Instantiate(gObj) as GameObject;
         }
 
-        public GameObject Instantiate(string path, bool inactiveLoad)
+        public GameObject Instantiate(string path, bool inactiveLoad = false)
         {
             if (this.isQuit == true)
                 return null;
@@ -182,7 +187,7 @@ namespace DiceClient
             return gObj;
         }
 
-        public T Instantiate<T>(string path, bool inactvieLoad) where T : Component
+        public T Instantiate<T>(string path, bool inactvieLoad = false) where T : Component
         {
             if (this.isQuit == true)
                 return null;

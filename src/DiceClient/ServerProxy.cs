@@ -469,7 +469,7 @@ namespace DiceClient
                 MonoSingleton<UIMgr>.Instance.EnableRootDisable(false);
                 ServerProxyMgr.EnterTitleScene();
             }
-            else if (MonoSingleton<AppMgr>.Instance.GetPublisherType() == ePublisher.UNITY)
+            else if (MonoSingleton<AppMgr>.Instance.GetPublisherType() == ePublisher.DEFAULT)
             {
                 // 메인 띄우고 Api호출
                 MonoSingleton<UIMgr>.Instance.EnableRootDisable(false);

@@ -38,7 +38,7 @@ namespace DiceClient
         private CallBack mSuccess = null;
         private CallBack mFail = null;
         
-        public void ConnectServer(eType type, CallBack success, CallBack fail)
+        public void ConnectServer(eType type, CallBack success, CallBack fail = null)
         {
             MonoSingleton<UIMgr>.Instance.ShowProgess(true);
 

@@ -1,4 +1,3 @@
-using Assets.Scripts.Common;
 using System.Collections;
 using DG.Tweening;
 using UnityEngine;

@@ -159,7 +159,7 @@ namespace DiceClient
 
 			Config.eResLoadType loadType = MonoSingleton<AppMgr>.Instance.GetResLoadType();
 			
-			if (loadType != Config.eResLoadType.None && !MonoSingleton<AssetBundleMgr>.Instance.IsLoaded())
+			if (loadType != Config.eResLoadType.Folder && !MonoSingleton<AssetBundleMgr>.Instance.IsLoaded())
 			{
 				yield return StartCoroutine(AssetBundleSync());
 			}

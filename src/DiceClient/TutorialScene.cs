@@ -165,13 +165,13 @@ namespace DiceClient
 
         /// <summary>
         /// The chapter is chosen from MainTutorial: the first branch whose upper bound is still
-        /// above the saved step wins. For example, a step at or past CombineBack_1 but below
-        /// CrossRoad_1 starts the merge chapter. The index passed to SetTutorialIndex selects that
+        /// above the saved step wins. For example, a step at or past FirstPlayTutorial_End but below
+        /// CombineBackPlayTutorial_End starts the merge chapter. The index passed to SetTutorialIndex selects that
         /// chapter's first message.
         /// </summary>
         private void InitTutorial()
         {
-            if (MonoSingleton<GameMgr>.Instance.MainTutorial < eTutorialStep.CombineBack_1)
+            if (MonoSingleton<GameMgr>.Instance.MainTutorial < GameMgr.eMainTutorial.FirstPlayTutorial_End)
             {
                 // Only the first chapter creates a Navigator, because only ShowPath uses it to
                 // draw the path effect.
@@ -179,28 +179,28 @@ namespace DiceClient
                 this.navi.Create(50);
                 this.state = ePlayTutorialState.Start;
                 this.uiPlay.SetTutorialIndex(1);
-            } else if (MonoSingleton<GameMgr>.Instance.MainTutorial < eTutorialStep.CrossRoad_1)
+            } else if (MonoSingleton<GameMgr>.Instance.MainTutorial < GameMgr.eMainTutorial.CombineBackPlayTutorial_End)
             {
                 this.state = ePlayTutorialState.Start_CombineBack;
                 this.uiPlay.SetTutorialIndex(6);
                 this.uiPlay.SetGameTurn(30);
                 this.uiPlay.SetAnte(20);
             }
-            else if (MonoSingleton<GameMgr>.Instance.MainTutorial < eTutorialStep.ItemAttack_1)
+            else if (MonoSingleton<GameMgr>.Instance.MainTutorial < GameMgr.eMainTutorial.CrossRoadPlayTutorial_End)
             {
                 this.state = ePlayTutorialState.Start_CrossRoad;
                 this.uiPlay.SetTutorialIndex(9);
                 this.uiPlay.SetGameTurn(30);
                 this.uiPlay.SetAnte(20);
             }
-            else if (MonoSingleton<GameMgr>.Instance.MainTutorial < eTutorialStep.UseSkill_1)
+            else if (MonoSingleton<GameMgr>.Instance.MainTutorial < GameMgr.eMainTutorial.ItemAttackPlayTutorial_End)
             {
                 this.state = ePlayTutorialState.Start_ItemAttack;
                 this.uiPlay.SetTutorialIndex(13);
                 this.uiPlay.SetGameTurn(30);
                 this.uiPlay.SetAnte(20);
             }
-            else if (MonoSingleton<GameMgr>.Instance.MainTutorial < eTutorialStep.UseSkill_End)
+            else if (MonoSingleton<GameMgr>.Instance.MainTutorial < GameMgr.eMainTutorial.UseSkillPlayTutorial_End)
             {
                 this.state = ePlayTutorialState.Start_UseSkill;
                 this.uiPlay.SetTutorialIndex(17);
@@ -216,7 +216,7 @@ namespace DiceClient
         public override void SetBoard()
         {
             base.SetBoard();
-            if (MonoSingleton<GameMgr>.Instance.MainTutorial < eTutorialStep.CombineBack_1)
+            if (MonoSingleton<GameMgr>.Instance.MainTutorial < GameMgr.eMainTutorial.FirstPlayTutorial_End)
             {
                 // The first two chapters hide nodes 20 to 28, leaving only the outer loop.
                 MonoSingleton<Board>.Instance.GetNodeById(0x14).gameObject.SetActive(false);
@@ -229,7 +229,7 @@ namespace DiceClient
                 MonoSingleton<Board>.Instance.GetNodeById(0x1b).gameObject.SetActive(false);
                 MonoSingleton<Board>.Instance.GetNodeById(0x1c).gameObject.SetActive(false);
             }
-            else if (MonoSingleton<GameMgr>.Instance.MainTutorial < eTutorialStep.CrossRoad_1)
+            else if (MonoSingleton<GameMgr>.Instance.MainTutorial < GameMgr.eMainTutorial.CombineBackPlayTutorial_End)
             {
                 MonoSingleton<Board>.Instance.GetNodeById(0x14).gameObject.SetActive(false);
                 MonoSingleton<Board>.Instance.GetNodeById(0x15).gameObject.SetActive(false);
@@ -241,7 +241,7 @@ namespace DiceClient
                 MonoSingleton<Board>.Instance.GetNodeById(0x1b).gameObject.SetActive(false);
                 MonoSingleton<Board>.Instance.GetNodeById(0x1c).gameObject.SetActive(false);
             }
-            else if (MonoSingleton<GameMgr>.Instance.MainTutorial < eTutorialStep.ItemAttack_1)
+            else if (MonoSingleton<GameMgr>.Instance.MainTutorial < GameMgr.eMainTutorial.CrossRoadPlayTutorial_End)
             {
                 // The crossroad chapter hides only nodes 23, 24, 27 and 28. EndMove_CrossRoad
                 // turns these back on at the end of the chapter to show the second crossroad.

@@ -296,7 +296,7 @@ namespace DiceClient
             // computed here.
             Color color = Color.white;
 
-            if(MonoSingleton<GameMgr>.Instance.MyInfo.IsEnoughPrice(Global.ePriceIdx.Dia, payDiaCount, false))
+            if(MonoSingleton<GameMgr>.Instance.MyInfo.IsEnoughPrice((int)PriceType.Dia, payDiaCount, false))
                 color = Color.white;
             else
                 color = new Color(1.0f, 0.34509805f, 0.34509805f);

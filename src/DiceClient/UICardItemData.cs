@@ -136,7 +136,7 @@ namespace DiceClient
         /// holdAmount counts the character's pieces even when the character is not owned.
         /// </summary>
         public UICardItemData(CharacterTable.Base.Param charaData, GoodsType _type, eState _state, 
-            CallBackOnClick callBackSelectBtn)
+            CallBackOnClick callBackSelectBtn = null)
         {
             this.ID                 = charaData.Index;
             this.name               = NJGLocalization.Get(charaData.Name);
@@ -191,7 +191,7 @@ namespace DiceClient
         /// row with no grade lookup.
         /// </summary>
         public UICardItemData(DiceTable.Base.Param diceData, GoodsType _type, eState _state, 
-            CallBackOnClick callBackSelectBtn)
+            CallBackOnClick callBackSelectBtn = null)
         {
             this.ID                 = diceData.Index;
             this.name               = NJGLocalization.Get( diceData.Name);
@@ -238,7 +238,7 @@ namespace DiceClient
         /// the table's open cost. One that is owned, or shown only, is treated as max level.
         /// </summary>
         public UICardItemData(StandTable.Base.Param standData, GoodsType _type, eState _state, 
-            CallBackOnClick callBackSelectBtn)
+            CallBackOnClick callBackSelectBtn = null)
         {
             this.ID                 = standData.Index;
             this.name               = NJGLocalization.Get( standData.Name);

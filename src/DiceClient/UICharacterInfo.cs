@@ -1,7 +1,7 @@
 namespace DiceClient
 {
 	using UnityEngine;
-    using UserInfo;
+    using static DiceClient.UserInfo;
 
 	/// <summary>
 	/// Character slot: a null character shows the add slot; otherwise it shows the icon and level.

@@ -1,4 +1,3 @@
-using TELDAREL.PerfTesting;
 using System;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using MELNEDOR;
 using UnityEngine;
 
 namespace DiceClient
@@ -39,28 +38,28 @@ namespace DiceClient
 			this.enoughGold = enoughGold;
 
 			lbGold.text = gold.ToString();
-			lbTitle.text = MELNEDORLocalization.GetBold("ui_gold_title");
-			lbFee.text = fee + MELNEDORLocalization.GetBold("name_gold");
+			lbTitle.text = NJGLocalization.GetBold("ui_gold_title");
+			lbFee.text = fee + NJGLocalization.GetBold("name_gold");
 
 			// The label marks the channel closed before it checks gold, so "closed" wins when both
 			// fail.
 			if (joinTime && enoughGold)
 			{
-				lbJoin.text = MELNEDORLocalization.GetBold("name_join");
+				lbJoin.text = NJGLocalization.GetBold("name_join");
 				lbJoin.gradientTop = joinColor1;
 				lbJoin.gradientBottom = joinColor2;
 				lbJoin.effectColor = joinOutlineColor;
 			}
 			else if (!joinTime)
 			{
-				lbJoin.text = MELNEDORLocalization.GetBold("name_goldbattle_close");
+				lbJoin.text = NJGLocalization.GetBold("name_goldbattle_close");
 				lbJoin.gradientTop = notJoinColor1;
 				lbJoin.gradientBottom = notJoinColor2;
 				lbJoin.effectColor = notJoinOutlineColor;
 			}
 			else
 			{
-				lbJoin.text = MELNEDORLocalization.GetBold("name_not_enough_gold");
+				lbJoin.text = NJGLocalization.GetBold("name_not_enough_gold");
 				lbJoin.gradientTop = notJoinColor1;
 				lbJoin.gradientBottom = notJoinColor2;
 				lbJoin.effectColor = notJoinOutlineColor;
@@ -71,13 +70,13 @@ namespace DiceClient
 		{
 			if (!joinTime)
 			{
-				MonoSingleton<UIMgr>.Instance.ShowPopupMessage(MELNEDORLocalization.GetBold("ui_message_close_gold"));
+				MonoSingleton<UIMgr>.Instance.ShowPopupMessage(NJGLocalization.GetBold("ui_message_close_gold"));
 				return;
 			}
 
 			if (!enoughGold)
 			{
-				MonoSingleton<UIMgr>.Instance.ShowPopupMessage(MELNEDORLocalization.GetBold("ui_message_not_enough_gold"));
+				MonoSingleton<UIMgr>.Instance.ShowPopupMessage(NJGLocalization.GetBold("ui_message_not_enough_gold"));
 				return;
 			}
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DiceMessage;
 
 namespace DiceClient
 {

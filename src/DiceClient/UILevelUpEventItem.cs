@@ -1,5 +1,4 @@
 using UnityEngine;
-using DCT = DiceCommonTool;
 
 namespace DiceClient
 {

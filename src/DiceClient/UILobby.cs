@@ -2,12 +2,10 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using GameData;
 
 using UnityEngine.SocialPlatforms;
-using Message;
 
-using GameTable;
+using static GameTable;
 
 namespace DiceClient
 {
@@ -793,7 +791,7 @@ public class UILobby : UIDialog
 	private void CheckGuideDot_Achievement()
 	{
 		int newAchieveAlramNum = 0;
-		List<AchievementGroup> listAchievementGroup = MonoSingleton<GameMgr>.Instance.MyInfo.listAchiveGroup;
+		List<GameData.AchievementGroup> listAchievementGroup = MonoSingleton<GameMgr>.Instance.MyInfo.listAchiveGroup;
 		for ( int i = 0; i < listAchievementGroup.Count; ++i )
 		{
 			// Update is called on each group before IsAchieve, so the result reflects current

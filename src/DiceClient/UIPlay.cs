@@ -941,7 +941,7 @@ namespace DiceClient
         /// <param name="player"> 적용되는 플레이어 </param>
         /// <param name="show"> 보여지게 할건지 안보여지게 할건지 </param>
         /// <returns> reeturn : 애니메이션의 총 재생시간 </returns>
-        public float ShowOneMoreRoll(Player player, bool show, bool attack)
+        public float ShowOneMoreRoll(Player player, bool show = false, bool attack = false)
         {
             // Asked to show with no extra rolls left, it hides everything and returns 0 so callers
             // do not wait.
@@ -1120,7 +1120,7 @@ namespace DiceClient
             SetGuideMsg("");
         }
 
-        public void ShowBtnMoveSelect(bool show, Node node, Pawn pawn, Pawn succeededAttackPawn)
+        public void ShowBtnMoveSelect(bool show, Node node = null, Pawn pawn = null, Pawn succeededAttackPawn = null)
         {
             // Index 0 is used as the local player. While that player is on auto the panel is never
             // shown, but it can still be hidden.
@@ -1137,7 +1137,7 @@ namespace DiceClient
             if (show)
                 panelMoveSelect.transform.position = Helper.GetUIPosFrom3DPos(pawn.GetFootPos(), false);
 
-            if (show && MonoSingleton<GameMgr>.Instance.MainTutorial < GameMgr.TutorialMain.Advance)
+            if (show && MonoSingleton<GameMgr>.Instance.MainTutorial < GameMgr.eMainTutorial.CombineBackPlayTutorial_End)
             {
                 HideFinger();
                 ShowFinger(Helper.Get3DPosFromNGUIObj(btnMove.gameObject));

@@ -70,7 +70,7 @@ namespace DiceClient
             // A box index of 0 or less, or a negative slot, means no box was won.
             if (onEndGame.battleReward.winTimeBoxIndex > 0 && onEndGame.battleReward.timeBoxSlot >= 0)
             {
-                Helper.SetNewCard(GoodsType.Box, (eCardBoxID)onEndGame.battleReward.winTimeBoxIndex, onEndGame.battleReward.timeBoxSlot);
+                Helper.SetNewCard(GoodsType.Box, (int)onEndGame.battleReward.winTimeBoxIndex, onEndGame.battleReward.timeBoxSlot);
             }
 
             mWin = onEndGame.win;

@@ -915,7 +915,7 @@ namespace DiceClient {
                 });
         }
 
-        public void MoveBackPawnCard(int pawnIndex, bool complete, bool intro)
+        public void MoveBackPawnCard(int pawnIndex, bool complete = false, bool intro = false)
         {
             if (intro)  // 인트로에서는 초기화 이펙트 , 턴이 끝나서 초기화 될 때는 이펙트 발생 X
             {

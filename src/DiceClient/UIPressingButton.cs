@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace DiceClient
@@ -20,6 +21,9 @@ namespace DiceClient
 		bool excuteOnce = false;
 		
 		public bool mIsExcuteOnce = true;
+
+		public List<EventDelegate> onPressed = new List<EventDelegate>();
+		public List<EventDelegate> onPressing = new List<EventDelegate>();
 		
 		void Init()
 		{

@@ -36,7 +36,7 @@ namespace DiceClient
         [SerializeField]
         private UILabel mlbDailyRedeem = null;
 
-        BlueVipInfo mBlueVipInfo = null;
+        BlueVipInfo mBlueVipInfo = new BlueVipInfo();
 
         private float mTicks = 0;
         private float mUpdateInterval = 1f;

@@ -214,7 +214,7 @@ namespace DiceClient
 			if( data == null )
 			{
 				NGUITools.SetActive(spHighRank.gameObject, false);
-				lbMyRank.text = MELNEDORLocalization.Get("ui_rank_outofranking");
+				lbMyRank.text = NJGLocalization.Get("ui_rank_outofranking");
 			}
 			else if( data.rank == 1 || data.rank == 2 || data.rank == 3 )
 			{

@@ -152,7 +152,7 @@ namespace DiceClient
 						Helper.StopInit(animMissionBox);
 					}
 					bEmpty = true;
-					emptyMsg = string.Format(MELNEDORLocalization.Get("ui_message_missionbox_lack_count"), 20);
+					emptyMsg = string.Format(NJGLocalization.Get("ui_message_missionbox_lack_count"), 20);
 				}
 			}
 			else
@@ -174,7 +174,7 @@ namespace DiceClient
 					Helper.StopInit(animMissionBox);
 				}
 				bEmpty = true;
-				emptyMsg = MELNEDORLocalization.Get("ui_message_missionbox_lack_time");
+				emptyMsg = NJGLocalization.Get("ui_message_missionbox_lack_time");
 				// RotateClock re-arms itself through Invoke, so it is started only once;
 				// StopRotateClock is the only place that ends the cycle.
 				if (!bRotatingClock)

@@ -200,7 +200,7 @@ namespace DiceClient
             }
             else
             {
-                if (diceBufType != ePlayerDiceBufType.NONE)
+                if (diceBufType != ePlayerDiceBufType.None)
                 {
                     psDebuffBtn.gameObject.SetActive(false);
                     psBuff.gameObject.SetActive(false);

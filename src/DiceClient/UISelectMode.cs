@@ -1,4 +1,3 @@
-using MELNEDOR;
 using UnityEngine;
 
 namespace DiceClient
@@ -115,7 +114,7 @@ namespace DiceClient
 		{
 			if (!IsGoldModeEnable)
 			{
-				MonoSingleton<UIMgr>.Instance.ShowPopupMessage(MELNEDORLocalization.GetBold("ui_message_close_gold"));
+				MonoSingleton<UIMgr>.Instance.ShowPopupMessage(NJGLocalization.GetBold("ui_message_close_gold"));
 				return;
 			}
 
@@ -128,7 +127,7 @@ namespace DiceClient
 		{
 			if (!IsRankingModeEnable)
 			{
-				MonoSingleton<UIMgr>.Instance.ShowPopupMessage(MELNEDORLocalization.GetBold("ui_message_close_ranking"));
+				MonoSingleton<UIMgr>.Instance.ShowPopupMessage(NJGLocalization.GetBold("ui_message_close_ranking"));
 				return;
 			}
 
@@ -141,7 +140,7 @@ namespace DiceClient
 			// An enabled auto mode does nothing here.
 			if (!IsAutoModeEnable)
 			{
-				MonoSingleton<UIMgr>.Instance.ShowPopupMessage(MELNEDORLocalization.GetBold("ui_message_close_auto"));
+				MonoSingleton<UIMgr>.Instance.ShowPopupMessage(NJGLocalization.GetBold("ui_message_close_auto"));
 				return;
 			}
 		}

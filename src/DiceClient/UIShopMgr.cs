@@ -421,7 +421,7 @@ namespace DiceClient
                 sBonus = string.Empty;
                 if (goods.Bonus > 0)
                 {
-                    sBonus = string.Format(MELNEDORLocalization.Get("ui_shop_dia_bonusdia"), goods.Bonus);
+                    sBonus = string.Format(NJGLocalization.Get("ui_shop_dia_bonusdia"), goods.Bonus);
                 }
 
                 // The goods amount is passed in the boughtCnt slot. The purchase confirm popup
@@ -586,7 +586,7 @@ namespace DiceClient
             {
                 lbRefreshItemDia.text = Helper.ColoredString(lbRefreshItemDia.text, new Color32(0xFF, 0xFF, 0xFF, 0xFF));
             }
-            lbRefreshItemTimeDec.text = MELNEDORLocalization.GetBold("ui_shop_nextrenewaltime");
+            lbRefreshItemTimeDec.text = NJGLocalization.GetBold("ui_shop_nextrenewaltime");
 
             if (bChangeCardItem)
             {
@@ -623,14 +623,14 @@ namespace DiceClient
                         break;
                     case ShopType.Dia:
                         {
-                            MonoSingleton<UIMgr>.Instance.ShowPopup(UIPopup.eType.CancelOK, MELNEDORLocalization.Get("ui_shop_title_buydia"),
-                            string.Format(MELNEDORLocalization.Get("ui_shop_buydia"), data.boughtCnt),
+                            MonoSingleton<UIMgr>.Instance.ShowPopup(UIPopup.eType.CancelOK, NJGLocalization.Get("ui_shop_title_buydia"),
+                            string.Format(NJGLocalization.Get("ui_shop_buydia"), data.boughtCnt),
                             () =>
                             {
                                 // Server-side purchase is used for the default and test
                                 // publishers. Other publishers go through their own payment
                                 // channels.
-                                if (AppMgr.Instance.GetPublisherType() == ePublisher.Default ||
+                                if (AppMgr.Instance.GetPublisherType() == ePublisher.DEFAULT ||
                                         AppMgr.Instance.GetPublisherType() == ePublisher.Test_ko ||
                                         AppMgr.Instance.GetPublisherType() == ePublisher.Test_ch)
                                 {
@@ -670,8 +670,8 @@ namespace DiceClient
                             // method returns before any confirm popup when funds are short.
                             if (MonoSingleton<GameMgr>.Instance.MyInfo.IsEnoughPrice(param, true) == false)
                                 return;
-                            MonoSingleton<UIMgr>.Instance.ShowPopup(UIPopup.eType.CancelOK, MELNEDORLocalization.Get("ui_shop_title_buygold"),
-                                                string.Format(MELNEDORLocalization.Get("ui_shop_buygold"), data.boughtCnt),
+                            MonoSingleton<UIMgr>.Instance.ShowPopup(UIPopup.eType.CancelOK, NJGLocalization.Get("ui_shop_title_buygold"),
+                                                string.Format(NJGLocalization.Get("ui_shop_buygold"), data.boughtCnt),
                                                 () =>
                                                 {
                                                     MonoSingleton<ServerProxyMgr>.Instance.LobbyServerProxy.ReqShopGoldBuy(data.ID);
@@ -782,7 +782,7 @@ namespace DiceClient
             quicksdk.OrderInfo orderInfo = new quicksdk.OrderInfo();
 
             orderInfo.goodsID = data.Id.ToString();
-            string goodsName = MELNEDORLocalization.Get(data.Name);
+            string goodsName = NJGLocalization.Get(data.Name);
             if (data.Amount > 1)
             {
                 // Appends the amount to the name with no separator, for example a name plus 100
@@ -790,8 +790,8 @@ namespace DiceClient
                 goodsName = string.Format("{0}{1}", goodsName, data.Amount.ToString());
             }
             orderInfo.goodsName = goodsName;
-            orderInfo.goodsDesc = MELNEDORLocalization.Get(data.Desc);
-            orderInfo.quantifier = MELNEDORLocalization.Get(data.Quantifier);
+            orderInfo.goodsDesc = NJGLocalization.Get(data.Desc);
+            orderInfo.quantifier = NJGLocalization.Get(data.Quantifier);
             orderInfo.price = data.Price;
             orderInfo.count = number;
             orderInfo.amount = data.Price * number;

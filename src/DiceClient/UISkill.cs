@@ -1,6 +1,5 @@
 using System.Collections;
 using DG.Tweening;
-using MELNEDOR;
 using UnityEngine;
 
 namespace DiceClient
@@ -57,7 +56,7 @@ namespace DiceClient
 				spSkillIconCoolTime.fillAmount = 0;
 			}
 
-			lbUse.text = MELNEDORLocalization.Get("play_skill_use");
+			lbUse.text = NJGLocalization.Get("play_skill_use");
 			lbMana.text = mana.ToString();
 
 			Enable(true);

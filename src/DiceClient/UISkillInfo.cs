@@ -1,5 +1,3 @@
-using DiceSvrProtocol;
-using MELNEDOR;
 using UnityEngine;
 
 namespace DiceClient
@@ -37,9 +35,9 @@ namespace DiceClient
 			sprIcon.atlas		= MonoSingleton<UIMgr>.Instance.GetAtlas(pawn.ParamSkill.AtlasName);
 			sprIcon.spriteName	= pawn.ParamSkill.SkillIcon;
 			
-			labelName.text		= MELNEDORLocalization.Get(pawn.ParamSkill.SkillName);
-			labelExplain.text	= MELNEDORLocalization.Get(pawn.ParamSkill.SkillDec);
-			labelTarget.text	= MELNEDORLocalization.Get(pawn.ParamSkill.TargetUIName);
+			labelName.text		= NJGLocalization.Get(pawn.ParamSkill.SkillName);
+			labelExplain.text	= NJGLocalization.Get(pawn.ParamSkill.SkillDec);
+			labelTarget.text	= NJGLocalization.Get(pawn.ParamSkill.TargetUIName);
 			lbMana.text			= pawn.SkillMana.ToString();
 
 			bool isCondition = pawn.IsActivateSkill();
@@ -65,7 +63,7 @@ namespace DiceClient
 			{
 				if (MonoSingleton<ServerProxyMgr>.Instance.GameServerProxy.RequestingUseSkill)
 				{
-					currentPlayer.SetAutoClearMsg(MELNEDORLocalization.Get("play_already_using_skill"), 1.0f);
+					currentPlayer.SetAutoClearMsg(NJGLocalization.Get("play_already_using_skill"), 1.0f);
 					gameObject.SetActive(false);
 					return;
 				}

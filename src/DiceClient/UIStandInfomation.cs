@@ -105,7 +105,7 @@ namespace DiceClient
 			uiEquipCard.Set(0, itemData);
 
 			var standParam = GameMgr.Instance.GameTableData.GetStand(itemData.ID);
-			lbCardName.text = MELNEDORLocalization.Get(standParam.Name);
+			lbCardName.text = NJGLocalization.Get(standParam.Name);
 
 			switch (itemData.state)
 			{
@@ -115,7 +115,7 @@ namespace DiceClient
 											NGUITools.SetActive(goReward, true);
 											NGUITools.SetActive(btnBuy.gameObject, true);
 											NGUITools.SetActive(spRewardItemIcon.gameObject, true);
-											lbBuyName.text = MELNEDORLocalization.Get("name_purchase");
+											lbBuyName.text = NJGLocalization.Get("name_purchase");
 											// Cleared before adding, because this runs on every
 											// refresh and would otherwise stack OnBuy handlers.
 											btnBuy.onClick.Clear();

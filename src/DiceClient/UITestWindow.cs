@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
-using TALRETEC.Data;
-using GameTable;
+using static GameTable;
 
 namespace DiceClient
 {

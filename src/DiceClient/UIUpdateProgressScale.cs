@@ -1,4 +1,3 @@
-using MELNEDOR;
 using UnityEngine;
 
 namespace DiceClient

@@ -1,6 +1,5 @@
 using UnityEngine;
-using TALRETEC.Data;
-using GameTable;
+using static GameTable;
 
 namespace DiceClient
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
-using TALRETEC.Data;
-using GameTable;
+using static GameTable;
 
 namespace DiceClient
 {
@@ -55,7 +54,7 @@ namespace DiceClient
             }
             else
             {
-                ulong needExp = 0;
+                int needExp = 0;
                 int curExp = myINfo.Exp;
                 int realExp = 0;
 
@@ -113,7 +112,7 @@ namespace DiceClient
             }
             else
             {
-                ulong needExp = 0;
+                int needExp = 0;
                 int curExp = myINfo.Exp;
                 int realExp = 0;
 

@@ -2,9 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using TALRETEC.Data;
-using GameTable;
-using TALRETEC;
+using static GameTable;
 
 namespace DiceClient
 {
@@ -252,7 +250,7 @@ namespace DiceClient
                 }
                 else
                 {
-                    ulong needExp = 0;
+                    int needExp = 0;
                     int curExp = myINfo.Exp;
                     int realExp = 0;
 

@@ -1,8 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
-using GameTable;
-using TALRETEC;
-using TALRETEC.Data;
+using static GameTable;
 
 namespace DiceClient
 {
@@ -80,7 +78,7 @@ namespace DiceClient
         public void OnBtnTeamMgr()
         {
             UITeamMgr win = MonoSingleton<UIMgr>.Instance.PushUI<UITeamMgr>("UITeamMgr", "Prefab/UI/Scene/Lobby/UITeamMgr.prefab");
-            win.SetShow(GameTable.GoodsType.Character);
+            win.SetShow(GoodsType.Character);
         }
 
         /// <summary>

@@ -1,0 +1,203 @@
+// Stand-in for the Unity player program: the start. It plays the game's scenes, runs the player
+// loop and reads the user's input from standard input, one command a line:
+//   click NAME            what NGUI does on a tap: OnClick on the active object NAME (and so its UIButton.onClick)
+//   call TYPE.METHOD ...  the handler a scene's button is wired to, on the live component
+//   type NAME TEXT        UIInput.value of the active object NAME
+//   show                  the open dialogs and the text of the active labels
+//   wait SECONDS          lets the game run that long before the next command
+//   quit
+// The clock follows the wall clock; --speed N (or DICE_SPEED) runs it N times faster.
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+
+namespace Player
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            float speed = 1f;
+            string speedSetting = Environment.GetEnvironmentVariable("DICE_SPEED");
+            int speedArg = Array.IndexOf(args, "--speed");
+            if (speedArg >= 0 && speedArg + 1 < args.Length)
+            {
+                speedSetting = args[speedArg + 1];
+            }
+            if (!string.IsNullOrEmpty(speedSetting))
+            {
+                speed = float.Parse(speedSetting, CultureInfo.InvariantCulture);
+            }
+
+            BlockingCollection<string> input = new BlockingCollection<string>();
+            Thread reader = new Thread(() =>
+            {
+                string line;
+                while ((line = Console.ReadLine()) != null)
+                {
+                    input.Add(line);
+                }
+                input.CompleteAdding();
+            });
+            reader.IsBackground = true;
+            reader.Start();
+
+            Host.Start();
+            Stopwatch clock = Stopwatch.StartNew();
+            double gameTime = 0;
+            float waitLeft = 0f;
+            while (!Engine.QuitRequested)
+            {
+                string command;
+                if (waitLeft <= 0f && input.TryTake(out command))
+                {
+                    if (Commands.Execute(command, out waitLeft) == false)
+                    {
+                        break;
+                    }
+                    continue;
+                }
+                if (waitLeft <= 0f && input.IsCompleted)
+                {
+                    break;
+                }
+
+                Engine.Step(Host.FrameTime);
+                waitLeft -= Host.FrameTime;
+                gameTime += Host.FrameTime;
+                double ahead = gameTime / speed - clock.Elapsed.TotalSeconds;
+                if (ahead > 0)
+                {
+                    Thread.Sleep(TimeSpan.FromSeconds(ahead));
+                }
+            }
+            Engine.Quit();
+            return 0;
+        }
+    }
+
+    public static class Commands
+    {
+        /// <summary>Runs one command line; false on quit. A wait hands back its length.</summary>
+        public static bool Execute(string line, out float wait)
+        {
+            wait = 0f;
+            string[] parts = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0)
+            {
+                return true;
+            }
+            string rest = parts.Length > 1 ? parts[1] : "";
+            try
+            {
+                switch (parts[0])
+                {
+                    case "click": Click(rest); break;
+                    case "call": Call(rest); break;
+                    case "type": Type(rest); break;
+                    case "show": Console.Write(Show()); break;
+                    case "wait": wait = float.Parse(rest, CultureInfo.InvariantCulture); break;
+                    case "quit": return false;
+                    default: Console.WriteLine("unknown command: " + parts[0]); break;
+                }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("command failed: " + (e.InnerException ?? e).Message);
+            }
+            return true;
+        }
+
+        public static void Click(string name)
+        {
+            GameObject go = GameObject.Find(name);
+            if (go == null)
+            {
+                Console.WriteLine("no active object " + name);
+                return;
+            }
+            go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+        }
+
+        public static void Call(string text)
+        {
+            string[] parts = text.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            int dot = parts[0].LastIndexOf('.');
+            string typeName = parts[0].Substring(0, dot);
+            string methodName = parts[0].Substring(dot + 1);
+            System.Type type = typeof(DiceClient.GameMgr).Assembly.GetTypes()
+                .FirstOrDefault(t => t.Name == typeName || t.FullName == typeName);
+            if (type == null)
+            {
+                Console.WriteLine("no type " + typeName);
+                return;
+            }
+            UnityEngine.Object target = UnityEngine.Object.FindObjectOfType(type);
+            if (target == null)
+            {
+                Console.WriteLine("no live " + typeName);
+                return;
+            }
+            string[] args = parts.Skip(1).ToArray();
+            MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+                .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length);
+            if (method == null)
+            {
+                Console.WriteLine("no method " + methodName + " with " + args.Length + " arguments on " + typeName);
+                return;
+            }
+            ParameterInfo[] ps = method.GetParameters();
+            object[] values = new object[ps.Length];
+            for (int i = 0; i < ps.Length; i++)
+            {
+                System.Type pt = ps[i].ParameterType;
+                values[i] = pt.IsEnum ? Enum.Parse(pt, args[i]) : Convert.ChangeType(args[i], pt, CultureInfo.InvariantCulture);
+            }
+            object result = method.Invoke(method.IsStatic ? null : target, values);
+            if (result is System.Collections.IEnumerator routine)
+            {
+                ((MonoBehaviour)target).StartCoroutine(routine);
+            }
+            else if (method.ReturnType != typeof(void))
+            {
+                Console.WriteLine(result);
+            }
+        }
+
+        public static void Type(string text)
+        {
+            string[] parts = text.Split(' ', 2);
+            GameObject go = GameObject.Find(parts[0]);
+            if (go == null)
+            {
+                Console.WriteLine("no active object " + parts[0]);
+                return;
+            }
+            UIInput field = go.GetComponentInChildren<UIInput>();
+            field.value = parts.Length > 1 ? parts[1] : "";
+        }
+
+        /// <summary>The open dialogs, then the text of every active label under each root.</summary>
+        public static string Show()
+        {
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            foreach (DiceClient.UIDialog dialog in UnityEngine.Object.FindObjectsOfType<DiceClient.UIDialog>())
+            {
+                sb.AppendLine("[dialog] " + dialog.name);
+            }
+            foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
+            {
+                if (!string.IsNullOrEmpty(label.text))
+                {
+                    sb.AppendLine(label.name + ": " + label.text);
+                }
+            }
+            return sb.ToString();
+        }
+    }
+}
