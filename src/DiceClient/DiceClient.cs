@@ -325,12 +325,8 @@ namespace DiceClient
 		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 65)]
 		public string qqPID;
 		public short platform;
-		/// <summary>
-		/// The ByValTStr marshalling is applied to a single char field rather than a string, so the
-		/// field's wire width cannot be read from the field type alone.
-		/// </summary>
 		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 65)]
-		public char pID;
+		public string pID;
 		public int online;
 		public int timeBoxOpenCnt;
 	}

@@ -565,9 +565,9 @@ namespace DiceClient
 
         public void InitialProcess(bool callLobby)
         {
-			// Tutorial steps run only for players who have not passed the skill-play tutorial;
+			// Tutorial steps run only for players who have not gone past the skill-play tutorial;
 			// bOpenableTutorialBox is reset so no tutorial box opens early.
-			if (MonoSingleton<GameMgr>.Instance.MainTutorial < GameMgr.eMainTutorial.UseSkillPlayTutorial_End)
+			if (MonoSingleton<GameMgr>.Instance.MainTutorial <= GameMgr.eMainTutorial.UseSkillPlayTutorial_End)
             {               
 			    bOpenableTutorialBox = false;
                 

@@ -726,20 +726,21 @@ namespace DiceClient
                         }
                     }
 
-                    // Slots 1 and 2 of deck 0 are filled when empty, and each request adds one to
-                    // the counter. OnDeckSetCharacter subtracts one only on a success response,
-                    // and this coroutine waits until the counter reaches 0.
+                    // Slots 1 and 2 of the deck in use are filled when empty and a free character
+                    // is there, and each request adds one to the counter. OnDeckSetCharacter
+                    // subtracts one only on a success response, and this coroutine waits until the
+                    // counter reaches 0.
                     mResDeckCharaSetCount = 0;
                     UserInfo.sDeckInfo deck = MonoSingleton<GameMgr>.Instance.MyInfo.GetDeck();
-                    if (deck.characterIDs[1] <= 0)
+                    if (deck.characterIDs[1] <= 0 && noEquipChara_1 != -1)
                     {
                         mResDeckCharaSetCount++;
-                        MonoSingleton<ServerProxyMgr>.Instance.LobbyServerProxy.ReqDeckSetCharacter(0, 1, noEquipChara_1);
+                        MonoSingleton<ServerProxyMgr>.Instance.LobbyServerProxy.ReqDeckSetCharacter(deck.slot, 1, noEquipChara_1);
                     }
-                    if (deck.characterIDs[2] <= 0)
+                    if (deck.characterIDs[2] <= 0 && noEquipChara_2 != -1)
                     {
                         mResDeckCharaSetCount++;
-                        MonoSingleton<ServerProxyMgr>.Instance.LobbyServerProxy.ReqDeckSetCharacter(0, 2, noEquipChara_2);
+                        MonoSingleton<ServerProxyMgr>.Instance.LobbyServerProxy.ReqDeckSetCharacter(deck.slot, 2, noEquipChara_2);
                     }
                     while (mResDeckCharaSetCount != 0)
                     {

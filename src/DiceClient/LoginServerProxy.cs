@@ -99,8 +99,7 @@ namespace DiceClient
                 MonoSingleton<AppMgr>.Instance.worldKey = data.worldSCI.serverKey;
 
                 UserInfo userInfo = new UserInfo();
-                // The PID was stored by the ReqLSAuth overload that calls SetPID; the overload
-                // taking qqPID does not set it, so the value left from an earlier call is used.
+                // The PID was stored by the ReqLSAuth overload that sent the request.
                 userInfo.SetLoginServerInfo(data.uID, MonoSingleton<GameMgr>.Instance.PID, data.serverDate, -1);
 
                 MonoSingleton<GameMgr>.Instance.SetUID(data.uID);
@@ -193,6 +192,7 @@ namespace DiceClient
         /// </summary>
         public void ReqLSAuth(string pID, string qqPID, EChannel platform , bool isBlueVip, bool isBlueSuperVip, bool isBlueExpandVip, bool isBlueYearVip, short blueVipLevel)
         {
+            MonoSingleton<GameMgr>.Instance.SetPID(pID);
             MonoSingleton<UIMgr>.Instance.ShowProgess(true);
             MonoSingleton<GameMgr>.Instance.SetPlatform(platform);
 

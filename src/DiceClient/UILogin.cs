@@ -377,7 +377,7 @@ namespace DiceClient
 
         public void OnLoginAuth()
         {
-            MonoSingleton<ServerProxyMgr>.Instance.ConnectServer(ServerProxyMgr.eType.Game, () => 
+            MonoSingleton<ServerProxyMgr>.Instance.ConnectServer(ServerProxyMgr.eType.Lobby, () => 
 			{
 				MonoSingleton<ServerProxyMgr>.Instance.LobbyServerProxy.ReqWSAuth();
 			}

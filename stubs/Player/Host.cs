@@ -3,6 +3,7 @@
 // scene's own script, so that its serialized fields get blank placeholder children.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using DiceClient;
@@ -17,7 +18,7 @@ namespace Player
         public static readonly Dictionary<string, Type[]> Scenes = new Dictionary<string, Type[]>
         {
             { "Title", new[] { typeof(TitleScene) } },
-            { "Login", new[] { typeof(LoginScene), typeof(UILogin) } },
+            { "Login", new[] { typeof(LoginScene) } },
             { "Loading", new[] { typeof(LoadingScene) } },
             { "Lobby", new[] { typeof(LobbyScene) } },
             { "Play", new[] { typeof(PlaySceneMgr) } },
@@ -42,7 +43,18 @@ namespace Player
             {
                 GameObject go = (GameObject)UnityEngine.Object.Instantiate(GameObject.Placeholder(script.Name));
                 go.name = script.Name;
-                go.AddComponent(script);
+                Component c = go.AddComponent(script);
+                // A field that points at another script of the scene is the scene file's link,
+                // which is not written: the scene's scripts find those objects themselves (the
+                // login screen is the UI that UIMgr pushes), so no second copy is made here.
+                foreach (FieldInfo field in script.GetFields(BindingFlags.Instance | BindingFlags.Public))
+                {
+                    if (field.FieldType.Assembly == script.Assembly && field.GetValue(c) is Component other)
+                    {
+                        UnityEngine.Object.DestroyImmediate(other.gameObject);
+                        field.SetValue(c, null);
+                    }
+                }
             }
         }
 

@@ -190,12 +190,16 @@ namespace Player
             {
                 sb.AppendLine("[dialog] " + dialog.name);
             }
+            string last = null;
             foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
             {
-                if (!string.IsNullOrEmpty(label.text))
+                // The blank parts of a placeholder's label array repeat one text: it is shown once.
+                string line = label.transform.parent + "/" + label.text;
+                if (!string.IsNullOrEmpty(label.text) && line != last)
                 {
                     sb.AppendLine(label.name + ": " + label.text);
                 }
+                last = line;
             }
             return sb.ToString();
         }

@@ -307,6 +307,7 @@ namespace UnityEngine
                     obj = AssetFiles.IsTextName(name)
                         ? AssetLoader.LoadFile(file, typeof(TextAsset), Path.GetFileNameWithoutExtension(name))
                         : AssetFiles.LoadAny(file, null);
+                    Debug.Log("AssetBundle " + this.name + ": loaded \"" + name + "\"");
                 }
                 else
                 {

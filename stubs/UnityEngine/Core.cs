@@ -12,7 +12,9 @@
 // stands for a prefab whose content is unknown. An object counts as placeholder when it or one of
 // its parents was made as one; clones of a placeholder are placeholders too. On a placeholder:
 //   - GetComponent<T>, GetComponent(Type) and GetComponentInChildren<T> of a concrete component
-//     it lacks add that component to it (an abstract type or an interface gives null);
+//     it lacks add that component to it (an abstract type or an interface gives null); of the
+//     game's own scripts, the one named like the object is added where it fits the asked type,
+//     and an object that holds a game script already is given no other;
 //   - Transform.Find/FindChild of a missing child adds a blank placeholder child of that name;
 //   - a component added to it gets its null serialized fields (public or [SerializeField], but
 //     not [HideInInspector], which scripts set themselves) filled the way a prefab file would:
@@ -20,8 +22,10 @@
 //         existing child of that name is reused), holding that component; the added components
 //         fill their own fields in turn, three levels deep at most, and a component whose type is
 //         already being filled further up is added but not filled (no endless recursion);
-//       array or List<T> field (any element type) -> EMPTY (length 0): the one rule for arrays and
-//         lists, so loops over them do nothing;
+//       array or List<T> field -> the one rule for arrays and lists: of GameObjects or concrete
+//         components, FOUR blank parts (children named after the field and the index, 0 to 3: as
+//         many as the seats of a match, so the usual fixed indexes resolve); of anything else,
+//         EMPTY (length 0);
 //       string -> "", [Serializable] class -> a new instance.
 //     Exception: a component added with AddComponent to a template (outside every scene) is what
 //     the asset file describes, so it is left as the file writes it.
@@ -533,13 +537,42 @@ namespace UnityEngine
         // On placeholder art, a missing concrete component is added (see the top of this file).
         internal Component AddMissing(Type type)
         {
-            if (m_Destroyed || !isPlaceholder || type.IsAbstract || type.IsInterface || type.ContainsGenericParameters
+            if (m_Destroyed || !isPlaceholder || type.IsInterface || type.ContainsGenericParameters
                 || !typeof(Component).IsAssignableFrom(type) || type == typeof(Component) || type == typeof(Behaviour)
                 || type == typeof(MonoBehaviour))
             {
                 return null;
             }
+            if (IsGameScript(type))
+            {
+                // A placeholder stands for a prefab named after its script: asked for a base of
+                // that script, it gets the script itself. One that holds a game script already is
+                // given no other (asking it is a question about what it is).
+                string own = GetName().Replace("(Clone)", "").Trim();
+                foreach (Type t in type.Assembly.GetTypes())
+                {
+                    if (t.Name == own && type.IsAssignableFrom(t) && !t.IsAbstract)
+                    {
+                        return AddComponentCore(t, true);
+                    }
+                }
+                if (m_Components.Exists(c => IsGameScript(c.GetType()) && !c.m_Destroyed))
+                {
+                    return null;
+                }
+            }
+            if (type.IsAbstract)
+            {
+                return null;
+            }
             return AddComponentCore(type, true);
+        }
+
+        // The game's own scripts, as against the engine's and the plug-ins' components.
+        private static bool IsGameScript(Type type)
+        {
+            string assembly = type.Assembly.GetName().Name;
+            return assembly != "UnityEngine" && assembly != "Plugins";
         }
 
         public T GetComponent<T>()

@@ -331,6 +331,26 @@ namespace UnityEngine
         }
 
         /// <summary>Fills the null serialized fields of a component added to placeholder art.</summary>
+        // Arrays and lists of objects or components hold this many blank parts, as many as the
+        // seats of a match; those of other elements are empty.
+        private const int PartCount = 4;
+
+        private static bool IsPart(Type et)
+        {
+            return et == typeof(GameObject) || (typeof(Component).IsAssignableFrom(et) && !et.IsAbstract
+                && et != typeof(Component) && et != typeof(Behaviour) && et != typeof(MonoBehaviour));
+        }
+
+        private static object PartFor(GameObject owner, string name, Type et)
+        {
+            GameObject child = ChildFor(owner, name);
+            if (et == typeof(GameObject))
+            {
+                return child;
+            }
+            return et == typeof(Transform) ? child.m_Transform : child.GetComponent(et);
+        }
+
         internal static void FillPlaceholderFields(Component c)
         {
             if (c is Transform)
@@ -383,11 +403,22 @@ namespace UnityEngine
                         }
                         else if (ft.IsArray)
                         {
-                            f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                            Type et = ft.GetElementType();
+                            Array array = Array.CreateInstance(et, IsPart(et) ? PartCount : 0);
+                            for (int i = 0; i < array.Length; i++)
+                            {
+                                array.SetValue(PartFor(c.m_GameObject, f.Name + i, et), i);
+                            }
+                            f.SetValue(c, array);
                         }
                         else if (ListElement(ft) != null)
                         {
-                            f.SetValue(c, Activator.CreateInstance(ft));
+                            System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(ft);
+                            for (int i = 0; IsPart(ListElement(ft)) && i < PartCount; i++)
+                            {
+                                list.Add(PartFor(c.m_GameObject, f.Name + i, ListElement(ft)));
+                            }
+                            f.SetValue(c, list);
                         }
                         else if (!ft.IsValueType)
                         {
