@@ -7,6 +7,8 @@
 //   wait SECONDS          lets the game run that long before the next command
 //   quit
 // The clock follows the wall clock; --speed N (or DICE_SPEED) runs it N times faster.
+// The stand-in servers start in the same process on 127.0.0.1 (login on port 3320, as the shipped
+// Config names it); --no-server leaves them out, for servers started apart.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -47,6 +49,7 @@ namespace Player
             reader.IsBackground = true;
             reader.Start();
 
+            DiceServer.Servers servers = Array.IndexOf(args, "--no-server") < 0 ? DiceServer.Servers.Start() : null;
             Host.Start();
             Stopwatch clock = Stopwatch.StartNew();
             double gameTime = 0;
@@ -77,6 +80,10 @@ namespace Player
                 }
             }
             Engine.Quit();
+            if (servers != null)
+            {
+                servers.Stop();
+            }
             return 0;
         }
     }

@@ -14,7 +14,8 @@
 //   - GetComponent<T>, GetComponent(Type) and GetComponentInChildren<T> of a concrete component
 //     it lacks add that component to it (an abstract type or an interface gives null); of the
 //     game's own scripts, the one named like the object is added where it fits the asked type,
-//     and an object that holds a game script already is given no other;
+//     and an object that holds a game script already is given no other (GetComponentInChildren
+//     then finds it on a blank child named after the script);
 //   - Transform.Find/FindChild of a missing child adds a blank placeholder child of that name;
 //   - a component added to it gets its null serialized fields (public or [SerializeField], but
 //     not [HideInInspector], which scripts set themselves) filled the way a prefab file would:
@@ -23,9 +24,9 @@
 //         fill their own fields in turn, three levels deep at most, and a component whose type is
 //         already being filled further up is added but not filled (no endless recursion);
 //       array or List<T> field -> the one rule for arrays and lists: of GameObjects or concrete
-//         components, FOUR blank parts (children named after the field and the index, 0 to 3: as
-//         many as the seats of a match, so the usual fixed indexes resolve); of anything else,
-//         EMPTY (length 0);
+//         components, THREE blank parts (children named after the field and the index, 0 to 2:
+//         as many as the characters of a deck, which most fixed indexes and the loops that pair
+//         an array with the deck expect); of anything else, EMPTY (length 0);
 //       string -> "", [Serializable] class -> a new instance.
 //     Exception: a component added with AddComponent to a template (outside every scene) is what
 //     the asset file describes, so it is left as the file writes it.
@@ -609,6 +610,11 @@ namespace UnityEngine
             if (found == null)
             {
                 found = AddMissing(typeof(T));
+            }
+            if (found == null && isPlaceholder && IsGameScript(typeof(T)))
+            {
+                // This object holds a script of its own: the one asked for is on a part of it.
+                found = CoreCloner.ChildFor(this, typeof(T).Name).AddMissing(typeof(T));
             }
             return (T)(object)found;
         }

@@ -318,7 +318,7 @@ namespace UnityEngine
             return child;
         }
 
-        private static GameObject ChildFor(GameObject go, string n)
+        internal static GameObject ChildFor(GameObject go, string n)
         {
             foreach (Transform child in go.m_Transform.m_Children)
             {
@@ -330,10 +330,9 @@ namespace UnityEngine
             return NewPlaceholderChild(go, n);
         }
 
-        /// <summary>Fills the null serialized fields of a component added to placeholder art.</summary>
         // Arrays and lists of objects or components hold this many blank parts, as many as the
-        // seats of a match; those of other elements are empty.
-        private const int PartCount = 4;
+        // characters of a deck; those of other elements are empty.
+        private const int PartCount = 3;
 
         private static bool IsPart(Type et)
         {
@@ -351,6 +350,7 @@ namespace UnityEngine
             return et == typeof(Transform) ? child.m_Transform : child.GetComponent(et);
         }
 
+        /// <summary>Fills the null serialized fields of a component added to placeholder art.</summary>
         internal static void FillPlaceholderFields(Component c)
         {
             if (c is Transform)
