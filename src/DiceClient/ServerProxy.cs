@@ -104,7 +104,7 @@ namespace DiceClient
                             int size = ParsePacket();
                             if (size > 0)
                             {
-                                byte[] data = new byte[this.packetSize];
+                                byte[] data = new byte[size];
                                 System.Buffer.BlockCopy(this.packetBuffer, 0, data, 0, size);
 
                                 this.listPacketData.Add(data);

@@ -106,11 +106,12 @@ namespace DiceServer
         public const int EvadeCardId = 19;         // the card Player.AskUseKeepBuf shows
 
         // How long the server waits for the client before it plays the human seat itself.
-        public int AuthWaitMs = 120000;
+        // (The client plays for itself after its own timers: 50 s to roll, 20 s to act.)
+        public int AuthWaitMs = 60000;
         public int LoadingWaitMs = 180000;
         public int OrderingWaitMs = 60000;
-        public int DiceWaitMs = 120000;
-        public int ActionWaitMs = 90000;
+        public int DiceWaitMs = 180000;
+        public int ActionWaitMs = 150000;
         public int RejoinWaitMs = 300000;
 
         private readonly BattleServer server;
@@ -135,7 +136,7 @@ namespace DiceServer
         private bool pendingRejoin;
 
         private int nextCarriageIndex;
-        private long pot;
+        private long pot;                          // paid in during the match (kills, cards)
         private long ante;
         private int round;
         private sbyte firstSlot;
@@ -193,8 +194,6 @@ namespace DiceServer
                 ante += betting;
             }
             leadCard = random.Next(count);
-            // The stakes make the pot the winner takes; kills and cards add to it or draw on it.
-            pot = ante;
         }
 
         private int PickMap(ChannelTable.Base.Param channelParam)
@@ -400,6 +399,17 @@ namespace DiceServer
         /// </summary>
         private BattleEvent WaitFor(int timeoutMs, params eNetMessageID[] ids)
         {
+            // A message the client sent ahead of the question (it may pick its move while the
+            // dice still roll) is kept for the rest of the roll.
+            for (int i = 0; i < early.Count; i++)
+            {
+                if (Array.IndexOf(ids, early[i].Id) >= 0)
+                {
+                    BattleEvent kept = early[i];
+                    early.RemoveAt(i);
+                    return kept;
+                }
+            }
             DateTime deadline = DateTime.UtcNow.AddMilliseconds(timeoutMs);
             while (true)
             {
@@ -423,8 +433,14 @@ namespace DiceServer
                 {
                     return m;
                 }
+                if (m != null && early.Count < 8)
+                {
+                    early.Add(m);
+                }
             }
         }
+
+        private readonly List<BattleEvent> early = new List<BattleEvent>();
 
         private void Pump()
         {
@@ -604,11 +620,10 @@ namespace DiceServer
         /// </summary>
         private void Roll(BattleSeat seat)
         {
-            bool human = seat.Human && humanReady;
-
+            early.Clear();
             Send(new BattleMessage(eNetMessageID.MSG_BS_ASK_DICE_NUMBER).I8(seat.Slot));
             int lucky = -1;
-            if (human)
+            if (seat.Human && humanReady)
             {
                 BattleEvent ev = WaitFor(DiceWaitMs, eNetMessageID.MSG_BS_ASK_DICE_NUMBER);
                 if (ev != null)
@@ -643,7 +658,6 @@ namespace DiceServer
             dice.diceNumber = new sbyte[] { (sbyte)die0, (sbyte)die1, -2 };
             dice.chanceCardIds = new int[] { -1, -1 };
             Send(new BattleMessage(eNetMessageID.MSG_BS_ON_DICE_NUMBER).Struct(dice));
-            lastDice = dice;
             if (die0 == die1)
             {
                 extraRoll = true;
@@ -690,8 +704,6 @@ namespace DiceServer
             }
             Send(new BattleMessage(eNetMessageID.MSG_BS_ON_DICE_END).I8(seat.Slot));
         }
-
-        private sOnDiceNumber lastDice;
 
         #endregion
 
@@ -950,11 +962,6 @@ namespace DiceServer
             {
                 EndMatch(seat);
             }
-        }
-
-        private void SendHome(BattleCarriage carriage)
-        {
-            carriages.Remove(carriage);
         }
 
         #endregion
@@ -1331,7 +1338,7 @@ namespace DiceServer
                         {
                             Send(new BattleMessage(eNetMessageID.MSG_BS_ON_GA_CARRIAGE_DEATH_SKILL)
                                 .I8(target.Index).I8(mine.Index).I32(req.skillIndex));
-                            SendHome(target);
+                            carriages.Remove(target);
                             seat.Score += 50;
                         }
                     }
@@ -1519,7 +1526,8 @@ namespace DiceServer
             {
                 throw new MatchOver();
             }
-            winner.ChangeCoin += pot;
+            // The winner takes the stakes (the ante) and what the pot gathered during the match.
+            winner.ChangeCoin += ante + pot;
             pot = 0;
 
             long[] changeMoneys = new long[3];

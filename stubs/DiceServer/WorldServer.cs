@@ -348,7 +348,8 @@ namespace DiceServer
             while (names.Count < 5)
             {
                 string name = first[store.RandomRange(0, first.Length - 1)] + second[store.RandomRange(0, second.Length - 1)] + store.RandomRange(10, 99);
-                if (!names.Contains(name) && !store.All.Exists(x => x.Name == name))
+                // The client takes names of 12 characters at most.
+                if (name.Length <= 12 && !names.Contains(name) && !store.All.Exists(x => x.Name == name))
                 {
                     names.Add(name);
                 }

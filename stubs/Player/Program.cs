@@ -189,7 +189,7 @@ namespace Player
             field.value = parts.Length > 1 ? parts[1] : "";
         }
 
-        /// <summary>The open dialogs, then the text of every active label under each root.</summary>
+        /// <summary>The open dialogs, the text of every active label, then the characters on screen.</summary>
         public static string Show()
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
@@ -207,6 +207,11 @@ namespace Player
                     sb.AppendLine(label.name + ": " + label.text);
                 }
                 last = line;
+            }
+            // The 3D characters on screen (the lobby shows the deck in use this way).
+            foreach (DiceClient.Pawn pawn in UnityEngine.Object.FindObjectsOfType<DiceClient.Pawn>())
+            {
+                sb.AppendLine("[character] " + pawn.CharacterID);
             }
             return sb.ToString();
         }

@@ -143,9 +143,14 @@ namespace UnityEngine
         /// <summary>Destroys everything and sets the clock, scenes and queues back to the start.</summary>
         public static void Reset()
         {
-            foreach (GameObject root in s_Roots.ToArray())
+            // A script's OnDestroy may make a new object (a singleton asked for once more): the
+            // roots are destroyed again until none is left, a few rounds at most.
+            for (int round = 0; round < 5 && s_Roots.Count > 0; round++)
             {
-                DestroyNow(root);
+                foreach (GameObject root in s_Roots.ToArray())
+                {
+                    DestroyNow(root);
+                }
             }
             s_Roots.Clear();
             s_Live.Clear();

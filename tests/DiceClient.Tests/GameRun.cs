@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using DiceClient;
 
 namespace DiceClient.Tests
 {
@@ -26,7 +27,8 @@ namespace DiceClient.Tests
                     return true;
                 }
                 Engine.Step(global::Player.Host.FrameTime);
-                System.Threading.Thread.Sleep(1);
+                // Servers answer on the wall clock: the game runs at most about six times faster.
+                System.Threading.Thread.Sleep(5);
             }
             return condition();
         }
@@ -34,6 +36,36 @@ namespace DiceClient.Tests
         public static string Scene
         {
             get { return SceneManager.GetActiveScene().name; }
+        }
+
+
+        /// <summary>Runs one Player command line (call, type, click).</summary>
+        public static void Do(string command)
+        {
+            float wait;
+            global::Player.Commands.Execute(command, out wait);
+        }
+
+        /// <summary>From a fresh start to the login screen, waiting for the version check.</summary>
+        public static void ToLogin()
+        {
+            Start();
+            RunUntil(() => UnityEngine.Object.FindObjectOfType<TitleScene>() != null
+                && MonoSingleton<GameMgr>.Instance.GameTableData?.TutorialRewardData != null, 20f);
+            RunUntil(() => false, 1f);
+            Do("call TitleScene.OnTouchAndStart");
+            RunUntil(() => Scene == "Login" && UnityEngine.Object.FindObjectOfType<UILogin>() != null, 10f);
+            RunUntil(() => false, 2f);
+        }
+
+        /// <summary>Types the ID on the login screen and waits for the lobby.</summary>
+        public static bool LogIn(string id)
+        {
+            ToLogin();
+            Do("type ipUserID " + id);
+            Do("call UILogin.OnBtnNext");
+            return RunUntil(() => Scene == "Lobby" && UnityEngine.Object.FindObjectOfType<UILobby>() != null, 30f)
+                && RunUntil(() => false, 2f) == false;
         }
     }
 }
