@@ -261,8 +261,9 @@ namespace DiceClient
             args.Completed += new EventHandler<SocketAsyncEventArgs>(Connect_Completed);
 
             // The result is reported through Connect_Completed, which only enqueues it for the
-            // main thread.
-            socket.ConnectAsync(args);
+            // main thread. A connect that completes at once raises no Completed event.
+            if (!socket.ConnectAsync(args))
+                Connect_Completed(socket, args);
         }
 
         private void UpdateSocketConnect()
