@@ -199,6 +199,7 @@ public class UILobby : UIDialog
 
 		CheckGuideDot();
 		CheckAchievement();
+		ReportLeaderboard();
 
 		// Started by string name so that PlayGame and OnDisableUI can stop it with
 		// StopCoroutine("CheckUpdateTime"). Each OnInit starts another copy, so every re-init must

@@ -92,6 +92,8 @@ namespace DiceClient
                 window.SetActive(false);
 				if (false == KTGameCenterLogged) {
 					KTGameCenter.SharedCenter().Authenticate();
+					KTGameCenterLogged = true;
+					Events.Invoke(EventEnum.OnLoginSuccess);
 				} else {
 					Events.Invoke(EventEnum.OnLoginSuccess);
 				}

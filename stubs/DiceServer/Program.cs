@@ -17,7 +17,7 @@ namespace DiceServer
                 return 2;
             }
             Servers servers = Servers.Start(port);
-            Console.WriteLine("DiceServer: login 127.0.0.1:" + servers.LoginPort + ", world " + servers.WorldPort + ", battle " + servers.BattlePort);
+            Console.WriteLine("DiceServer: login 127.0.0.1:" + servers.LoginPort + ", world " + servers.WorldPort + ", battle " + servers.BattlePort + ", QQ open web API " + servers.QQApiPort);
             string line;
             while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
             {

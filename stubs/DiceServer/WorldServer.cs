@@ -1010,11 +1010,15 @@ namespace DiceServer
             c.Send(reply);
         }
 
+        /// <summary>
+        /// Once, for a blue VIP (as the QQ web API told the client at log in): the reward row of
+        /// the level asked for.
+        /// </summary>
         private void OnBlueVipRedeem(Connection c, Account a, BinaryReader br)
         {
             int vipLevel = br.ReadInt32();
-            Reward[] rewards = T.BlueVip.GetReward(a.BlueVip.blueVipLevel) ?? T.BlueVip.GetReward(0);
-            ushort err = a.BlueVipRedeemed || rewards == null ? ErrorCode.WS_BLUEVIP_REDEEM_REWARD : ErrorCode.OK;
+            Reward[] rewards = T.BlueVip.GetReward(vipLevel);
+            ushort err = a.BlueVipRedeemed || rewards == null || !Helper.IsBlueVipValide(a.BlueVip) ? ErrorCode.WS_BLUEVIP_REDEEM_REWARD : ErrorCode.OK;
             Reply reply = new Reply(eNetMessageID.MSG_WS_BLUE_VIP_REDEEM_REWARD).U16(err).I32(vipLevel);
             if (err == ErrorCode.OK)
             {
@@ -1024,10 +1028,18 @@ namespace DiceServer
             c.Send(reply);
         }
 
+        /// <summary>
+        /// The QQ hall gifts (new, level, daily) are for users who came in through the hall.
+        /// </summary>
+        private static bool FromQQHall(Account a)
+        {
+            return a.Platform == (short)EChannel.QQHALL;
+        }
+
         private void OnQQHallNew(Connection c, Account a)
         {
             Reward[] rewards = T.QQHall.NewReward != null ? T.QQHall.NewReward.Items : null;
-            ushort err = a.QQHallNewRedeemed || rewards == null ? ErrorCode.WS_QQHALL_REDEEM_NEW : ErrorCode.OK;
+            ushort err = a.QQHallNewRedeemed || rewards == null || !FromQQHall(a) ? ErrorCode.WS_QQHALL_REDEEM_NEW : ErrorCode.OK;
             Reply reply = new Reply(eNetMessageID.MSG_WS_QQHALL_REDEEM_NEW).U16(err);
             if (err == ErrorCode.OK)
             {
@@ -1043,7 +1055,7 @@ namespace DiceServer
         private void OnQQHallLevel(Connection c, Account a)
         {
             QQHallTable.QQHallLevelReward.Param row = T.QQHall.Rewards.Find(x => x.Level > a.QQHallLevel);
-            ushort err = row == null || row.Level > a.Level ? ErrorCode.WS_QQHALL_REDEEM_LEVEL : ErrorCode.OK;
+            ushort err = row == null || row.Level > a.Level || !FromQQHall(a) ? ErrorCode.WS_QQHALL_REDEEM_LEVEL : ErrorCode.OK;
             Reply reply = new Reply(eNetMessageID.MSG_WS_QQHALL_REDEEM_LEVEL).U16(err).U16((ushort)(err == ErrorCode.OK ? row.Level : a.QQHallLevel));
             if (err == ErrorCode.OK)
             {
@@ -1061,7 +1073,7 @@ namespace DiceServer
             int now = AccountStore.Now;
             Reward[] rewards = T.QQHall.DailyReward != null ? T.QQHall.DailyReward.Items : null;
             bool today = Helper.GetDateTime(a.QQHallDaily).Date == Helper.GetDateTime(now).Date;
-            ushort err = today || rewards == null ? ErrorCode.WS_QQHALL_REDEEM_DAILY : ErrorCode.OK;
+            ushort err = today || rewards == null || !FromQQHall(a) ? ErrorCode.WS_QQHALL_REDEEM_DAILY : ErrorCode.OK;
             Reply reply = new Reply(eNetMessageID.MSG_WS_QQHALL_REDEEM_DAILY).U16(err).U32((uint)(err == ErrorCode.OK ? now : a.QQHallDaily));
             if (err == ErrorCode.OK)
             {

@@ -17,7 +17,8 @@ namespace Player
         /// <summary>The scenes by name, as the build's scene list would know them.</summary>
         public static readonly Dictionary<string, Type[]> Scenes = new Dictionary<string, Type[]>
         {
-            { "Title", new[] { typeof(TitleScene) } },
+            // UmengManager keeps itself across scenes: it is in the first scene.
+            { "Title", new[] { typeof(TitleScene), typeof(UmengManager) } },
             { "Login", new[] { typeof(LoginScene) } },
             { "Loading", new[] { typeof(LoadingScene) } },
             { "Lobby", new[] { typeof(LobbyScene) } },

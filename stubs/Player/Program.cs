@@ -1,14 +1,18 @@
 // Stand-in for the Unity player program: the start. It plays the game's scenes, runs the player
 // loop and reads the user's input from standard input, one command a line:
 //   click NAME            what NGUI does on a tap: OnClick on the active object NAME (and so its UIButton.onClick)
-//   call TYPE.METHOD ...  the handler a scene's button is wired to, on the live component
+//   call TYPE.METHOD ...  the handler a scene's button is wired to (or an SDK stand-in's window), on the live component
 //   type NAME TEXT        UIInput.value of the active object NAME
 //   show                  the open dialogs and the text of the active labels
 //   wait SECONDS          lets the game run that long before the next command
 //   quit
 // The clock follows the wall clock; --speed N (or DICE_SPEED) runs it N times faster.
 // The stand-in servers start in the same process on 127.0.0.1 (login on port 3320, as the shipped
-// Config names it); --no-server leaves them out, for servers started apart.
+// Config names it; the QQ open web API's stand-in on 3321, where WWW sends that API's host);
+// --no-server leaves them out, for servers started apart.
+// --publisher NAME loads the Config asset System/Config.NAME (e.g. QUICKSDK, QQ_HALL) in place of
+// System/Config. A first argument that is no option is the QQ hall's launch argument
+// (ID:openid,Key:openkey,PID:pid), which the game reads itself.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -36,6 +40,18 @@ namespace Player
                 speed = float.Parse(speedSetting, CultureInfo.InvariantCulture);
             }
 
+            int publisherArg = Array.IndexOf(args, "--publisher");
+            if (publisherArg >= 0 && publisherArg + 1 < args.Length)
+            {
+                string config = "System/Config." + args[publisherArg + 1];
+                if (!System.IO.File.Exists(System.IO.Path.Combine(Application.dataPath, "Resources", config + ".json")))
+                {
+                    Console.Error.WriteLine("no Config asset " + config);
+                    return 2;
+                }
+                Resources.Replacements["System/Config"] = config;
+            }
+
             BlockingCollection<string> input = new BlockingCollection<string>();
             Thread reader = new Thread(() =>
             {
@@ -50,6 +66,7 @@ namespace Player
             reader.Start();
 
             DiceServer.Servers servers = Array.IndexOf(args, "--no-server") < 0 ? DiceServer.Servers.Start() : null;
+            WWW.HostRedirects[new Uri(DiceClient.QQGameOpenAPI.API_BASE_URLS[0]).Host] = "127.0.0.1:" + (servers != null ? servers.QQApiPort : 3321);
             Host.Start();
             Stopwatch clock = Stopwatch.StartNew();
             double gameTime = 0;
@@ -137,7 +154,8 @@ namespace Player
             int dot = parts[0].LastIndexOf('.');
             string typeName = parts[0].Substring(0, dot);
             string methodName = parts[0].Substring(dot + 1);
-            System.Type type = typeof(DiceClient.GameMgr).Assembly.GetTypes()
+            // The game's types first, then the SDK stand-ins' (e.g. the QuickSDK account window).
+            System.Type type = typeof(DiceClient.GameMgr).Assembly.GetTypes().Concat(typeof(quicksdk.QuickSDK).Assembly.GetTypes())
                 .FirstOrDefault(t => t.Name == typeName || t.FullName == typeName);
             if (type == null)
             {

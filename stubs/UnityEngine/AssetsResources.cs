@@ -4,7 +4,8 @@
 // Resources.Load(path[, type]) reads Assets/Resources/<path>.json (a JSON asset, or a TextAsset
 // when the file names no "type" or a TextAsset is asked for), else <path>.txt / <path>.bytes (a
 // TextAsset), else another file <path>.<ext> (a blank asset of the type its extension names).
-// Names match without regard to case.
+// Names match without regard to case. Resources.Replacements names assets loaded in another's
+// place (the host's pick of another build setting, e.g. "System/Config" -> "System/Config.QQ_HALL").
 //
 // An asset bundle is a folder. AssetBundle.LoadFromFileAsync(dir) opens it (the request is done at
 // once; a path that is no folder gives a null assetBundle). LoadAsset(name) finds a file anywhere
@@ -135,6 +136,9 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
+        /// <summary>Asset path -> the asset path loaded in its place.</summary>
+        public static readonly Dictionary<string, string> Replacements = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
         public static Object Load(string path)
         {
             return Load(path, typeof(Object));
@@ -149,6 +153,14 @@ namespace UnityEngine
         {
             Type wanted = systemTypeInstance ?? typeof(Object);
             string dir = Path.Combine(Application.dataPath, "Resources");
+            lock (Replacements)
+            {
+                string other;
+                if (Replacements.TryGetValue(path, out other))
+                {
+                    path = other;
+                }
+            }
             string file = null;
             foreach (string ext in new[] { ".json", ".txt", ".bytes" })
             {

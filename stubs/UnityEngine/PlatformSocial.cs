@@ -1,5 +1,6 @@
 // Stand-in for Unity's Social API (UnityEngine.Social, UnityEngine.SocialPlatforms): a local
 // platform whose one user signs in at once; reports are logged and kept in a list tests can read.
+// A board holds that one user: its best reported score, 0 until one is reported.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
@@ -112,20 +113,20 @@ namespace UnityEngine.SocialPlatforms
 
         public void LoadScores(string leaderboardID, Action<IScore[]> callback)
         {
-            List<IScore> scores = new List<IScore>();
+            long best = 0;
             lock (Social.Reports)
             {
                 foreach (SocialReport report in Social.Reports)
                 {
                     if (report.kind == "score" && report.id == leaderboardID)
                     {
-                        scores.Add(new LocalScore { leaderboardID = leaderboardID, value = (long)report.value, userID = user.id });
+                        best = Math.Max(best, (long)report.value);
                     }
                 }
             }
             if (callback != null)
             {
-                callback(scores.ToArray());
+                callback(new IScore[] { new LocalScore { leaderboardID = leaderboardID, value = best, userID = user.id } });
             }
         }
 

@@ -277,7 +277,9 @@ public class UIProgressBar : MonoBehaviour
     public Transform thumb;
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
-    [SerializeField] private UIWidget mFG;
+    // The game's bars are sprites (its scripts read the foreground as a UISprite), so placeholder
+    // art fills this field with one.
+    [SerializeField] private UISprite mFG;
     [SerializeField] private float mValue = 1f;
 
     public UIWidget foregroundWidget
@@ -285,7 +287,7 @@ public class UIProgressBar : MonoBehaviour
         get { return mFG; }
         set
         {
-            mFG = value;
+            mFG = (UISprite)value;
             ForceUpdate();
         }
     }

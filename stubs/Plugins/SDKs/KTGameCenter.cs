@@ -1,5 +1,6 @@
 // Stand-in for the KTGameCenter plug-in (Apple Game Center bridge, global namespace): a local
-// player that signs in at once; achievements and scores are only recorded in Submissions.
+// player that signs in at once; achievements and scores are only logged and recorded in
+// Submissions.
 using System.Collections.Generic;
 
 public class KTGameCenter
@@ -21,6 +22,7 @@ public class KTGameCenter
     public void Authenticate()
     {
         authenticated = true;
+        UnityEngine.Debug.Log("KTGameCenter: local player " + PlayerId + " signed in");
     }
 
     /// <summary>
@@ -33,11 +35,17 @@ public class KTGameCenter
 
     public void SubmitAchievement(int percent, string achievementId, bool showBanner)
     {
-        Submissions.Add("achievement " + achievementId + " " + percent);
+        Submit("achievement " + achievementId + " " + percent);
     }
 
     public void SubmitScore(int score, string leaderboard)
     {
-        Submissions.Add("score " + leaderboard + " " + score);
+        Submit("score " + leaderboard + " " + score);
+    }
+
+    private static void Submit(string line)
+    {
+        UnityEngine.Debug.Log("KTGameCenter: " + line);
+        Submissions.Add(line);
     }
 }

@@ -1,7 +1,9 @@
 // Stand-in for the QuickSDK sign-in and payment service (namespace quicksdk). Nothing leaves the
 // machine: init succeeds, login signs in the user named by the environment variable QUICKSDK_USER
-// (default "quickuser"), pay answers unpaid (cancelled), logout and exit succeed. Every answer
-// reaches the listener on the next frame, from a hidden "[QuickSDK]" object's Update.
+// (default "quickuser"), pay answers unpaid (cancelled), logout and exit succeed; the role reports
+// (createRole, enterGame, updateRole) are logged and kept in RoleReports. Every answer reaches the
+// listener on the next frame, from the hidden "[QuickSDK]" object's QuickSDKWindow, which also
+// stands for the SDK's own account window: its SwitchAccount is the user switching account there.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -85,9 +87,11 @@ namespace quicksdk
 
         private static QuickSDK instance;
 
+        /// <summary>One line per role report: "createRole|enterGame|updateRole id name level".</summary>
+        public static readonly List<string> RoleReports = new List<string>();
+
         private QuickSDKListener listener;
         private UserInfo user;
-        private GameRoleInfo role;
 
         public static QuickSDK getInstance()
         {
@@ -111,24 +115,38 @@ namespace quicksdk
             string name = System.Environment.GetEnvironmentVariable("QUICKSDK_USER");
             if (string.IsNullOrEmpty(name))
                 name = "quickuser";
+            UserInfo info = SignIn(name);
+            Send(l => l.onLoginSuccess(info));
+        }
+
+        /// <summary>The user switched to another account in the SDK's own window.</summary>
+        internal void switchAccount(string name)
+        {
+            UserInfo info = SignIn(name);
+            Send(l => l.onSwitchAccountSuccess(info));
+        }
+
+        private UserInfo SignIn(string name)
+        {
             UserInfo info = new UserInfo();
             info.uid = name;
             info.userName = name;
             info.token = "token-" + name;
             user = info;
-            Send(l => l.onLoginSuccess(info));
+            Debug.Log("QuickSDK: signed in " + name);
+            return info;
         }
 
         public void logout()
         {
             user = null;
-            role = null;
             Send(l => l.onLogoutSuccess());
         }
 
         // No money moves here: every order comes back as not paid.
         public void pay(OrderInfo orderInfo, GameRoleInfo roleInfo)
         {
+            Debug.Log("QuickSDK: pay " + orderInfo.goodsName + " " + orderInfo.amount + ": not paid");
             Send(l => l.onPayCancel(new PayResult()));
         }
 
@@ -144,17 +162,24 @@ namespace quicksdk
 
         public void createRole(GameRoleInfo info)
         {
-            role = info;
+            Report("createRole", info);
         }
 
         public void enterGame(GameRoleInfo info)
         {
-            role = info;
+            Report("enterGame", info);
         }
 
         public void updateRole(GameRoleInfo info)
         {
-            role = info;
+            Report("updateRole", info);
+        }
+
+        private void Report(string call, GameRoleInfo info)
+        {
+            string line = call + " " + info.gameRoleID + " " + info.gameRoleName + " " + info.gameRoleLevel;
+            Debug.Log("QuickSDK: " + line);
+            RoleReports.Add(line);
         }
 
         public int channelType()
@@ -180,7 +205,7 @@ namespace quicksdk
         private void Send(Action<QuickSDKListener> call)
         {
             QuickSDKListener target = listener;
-            QuickSDKDispatcher.Post(() =>
+            QuickSDKWindow.Post(() =>
             {
                 if (target != null)
                     call(target);
@@ -189,9 +214,10 @@ namespace quicksdk
     }
 
     /// <summary>
-    /// Delivers SDK answers one frame after they were posted (the hidden "[QuickSDK]" object).
+    /// The hidden "[QuickSDK]" object: delivers SDK answers one frame after they were posted, and
+    /// stands for the SDK's own account window.
     /// </summary>
-    internal class QuickSDKDispatcher : MonoBehaviour
+    public class QuickSDKWindow : MonoBehaviour
     {
         private struct Pending
         {
@@ -199,7 +225,7 @@ namespace quicksdk
             public Action call;
         }
 
-        private static QuickSDKDispatcher driver;
+        private static QuickSDKWindow driver;
         private static readonly List<Pending> queue = new List<Pending>();
 
         internal static void Post(Action call)
@@ -208,9 +234,15 @@ namespace quicksdk
             {
                 GameObject go = new GameObject("[QuickSDK]");
                 UnityEngine.Object.DontDestroyOnLoad(go);
-                driver = go.AddComponent<QuickSDKDispatcher>();
+                driver = go.AddComponent<QuickSDKWindow>();
             }
             queue.Add(new Pending { frame = Time.frameCount, call = call });
+        }
+
+        /// <summary>The user switches to the account name in the SDK's window.</summary>
+        public void SwitchAccount(string name)
+        {
+            QuickSDK.getInstance().switchAccount(name);
         }
 
         private void Update()

@@ -1,5 +1,5 @@
-// Stand-in for the Umeng analytics SDK (namespace Umeng): every call is only recorded, as one line
-// in Analytics.Records; nothing is sent.
+// Stand-in for the Umeng analytics SDK (namespace Umeng): every call is only logged and recorded, as
+// one line in Analytics.Records; nothing is sent.
 using System.Collections.Generic;
 using System.Globalization;
 
@@ -14,7 +14,9 @@ namespace Umeng
             string[] parts = new string[args.Length];
             for (int i = 0; i < args.Length; i++)
                 parts[i] = System.Convert.ToString(args[i], CultureInfo.InvariantCulture);
-            Records.Add(call + "(" + string.Join(", ", parts) + ")");
+            string line = call + "(" + string.Join(", ", parts) + ")";
+            UnityEngine.Debug.Log("Umeng: " + line);
+            Records.Add(line);
         }
 
         public static void StartWithAppKeyAndChannelId(string appKey, string channelId)
