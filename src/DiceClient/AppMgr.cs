@@ -181,13 +181,15 @@ namespace DiceClient
                 MonoSingleton<UIMgr>.Instance.SetCurrentLanguageFont();
             }
 
+            // The quality chosen in the options (UIOptionMgr saves "Quality") comes back.
+            QualityLevel = (eQualityLevel)PlayerPrefs.GetInt("Quality", defualtQualityLevel);
             if (Application.isEditor || Application.platform == RuntimePlatform.WindowsPlayer)
             {
-                QualitySettings.SetQualityLevel(defualtQualityLevel, true);
+                QualitySettings.SetQualityLevel((int)QualityLevel, true);
             }
             else
             {
-                QualitySettings.SetQualityLevel(defualtQualityLevel, true);
+                QualitySettings.SetQualityLevel((int)QualityLevel, true);
             }
         }
 

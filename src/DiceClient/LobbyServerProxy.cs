@@ -1580,8 +1580,8 @@ namespace DiceClient
 
                 MonoSingleton<UIMgr>.Instance.ShowProgess(false);
                 // The box ID passed to listeners comes from Constants.ScoreBoxID indexed by the
-                // player's channel, because this response has no box ID.
-                Events.Invoke(EventEnum.OnTimeBoxOpen, Constants.ScoreBoxID[MonoSingleton<GameMgr>.Instance.MyInfo.Channel], v.SIs);
+                // player's channel (1-based), because this response has no box ID.
+                Events.Invoke(EventEnum.OnTimeBoxOpen, Constants.ScoreBoxID[MonoSingleton<GameMgr>.Instance.MyInfo.Channel - 1], v.SIs);
                 #endregion OpenBox
             }
             else
@@ -2107,11 +2107,11 @@ namespace DiceClient
             MonoSingleton<UIMgr>.Instance.ShowProgess(false);
 
             // Field order differs from OnShopDiaBuy: the two diamond amounts come before shopIndex
-            // and are read even on error, and they are not stored in the result.
+            // and are read even on error.
             ResShopDiaBuy resShopDiaBuy = new ResShopDiaBuy();
             resShopDiaBuy.errorCode = Helper.ReadUShort(br);
-            int cashDia = br.ReadInt32();
-            int freeDia = br.ReadInt32();
+            resShopDiaBuy.cashDia = br.ReadInt32();
+            resShopDiaBuy.freeDia = br.ReadInt32();
             resShopDiaBuy.shopIndex = br.ReadInt32();
             if (resShopDiaBuy.errorCode == 0)
             {
@@ -2168,13 +2168,10 @@ namespace DiceClient
             resShopGoldBuy.errorCode = Helper.ReadUShort(br);
             resShopGoldBuy.req = Helper.ReadStruct<ReqShopGoldBuy>(br);
 
-            // The gold-buy SDK event is sent before errorCode is checked, so it is reported for
-            // failed purchases too. Find returns null for an unknown index.
-            ShopTable.GoldList.Param goldData = MonoSingleton<GameMgr>.Instance.GameTableData.ShopData.GoldLists.Find(x => x.Index == resShopGoldBuy.req.shopIndex);
-            MonoSingleton<SDKStableLogic>.Instance.GetYouMengSDK().Buy(2, goldData.Index, 1, 0);
-
             if (resShopGoldBuy.errorCode == 0)
             {
+                ShopTable.GoldList.Param goldData = MonoSingleton<GameMgr>.Instance.GameTableData.ShopData.GoldLists.Find(x => x.Index == resShopGoldBuy.req.shopIndex);
+                MonoSingleton<SDKStableLogic>.Instance.GetYouMengSDK().Buy(2, goldData.Index, 1, 0);
                 Events.Invoke(EventEnum.OnShopGoldBuy, resShopGoldBuy);
             }
             else

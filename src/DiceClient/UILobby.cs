@@ -904,6 +904,12 @@ public class UILobby : UIDialog
 		uiRankMgr.SetShow();
 	}
 	
+	public void OnBtnUIAchievementDlgOpen()
+	{
+		uiAchievement = MonoSingleton<UIMgr>.Instance.PushUI<UIAchievement>("UIAchievement", "Prefab/UI/Scene/Lobby/UIAchievement.prefab");
+		uiAchievement.SetShow();
+	}
+	
 	public void OnBtnUIOptionMgrDlgOpen()
 	{
 		uiOptionMgr = MonoSingleton<UIMgr>.Instance.PushUI<UIOptionMgr>("UIOptionMgr", "Prefab/UI/Scene/Lobby/UIOptionMgr.prefab");

@@ -29,7 +29,7 @@ namespace DiceClient
 		// Use this for initialization
 		void Start ()
 		{
-			Events.Subscribe(EventEnum.OnUpdateMailTable, OnUpdateMailTable);
+			Events.Subscribe(EventEnum.OnMailList, OnUpdateMailTable);
 			Events.Subscribe<long[]>(EventEnum.OnMailRead, OnMailRead);
 			Events.Subscribe<long[], UserInfo.sInvenInfo[]>(EventEnum.OnMailItemTake, OnMailItemTake);
 			Events.Subscribe(EventEnum.OnMailDelete, OnMailDelete);

@@ -171,16 +171,17 @@ namespace DiceServer
         public AccountStore(Tables tables)
         {
             Tables = tables;
-            // A few other players, so the ranking and another player's profile have rows.
+            // Other players, so another player's profile and the ranking have rows: five named
+            // ones, then enough rookies below them that the ranking has a second page.
             string[] names = { "Lucky Seven", "Snake Eyes", "Boxcars", "Roll Master", "Yut King" };
             long[] money = { 62000, 31000, 12500, 7200, 2600 };
-            for (int i = 0; i < names.Length; ++i)
+            for (int i = 0; i < Constants.OnceReqRankingCount + 10; ++i)
             {
                 Account npc = Create("npc" + (i + 1), true);
-                npc.Name = names[i];
-                npc.Money = npc.MoneyMax = money[i];
-                npc.Level = 3 + i;
-                npc.WinCnt = 40 - i * 7;
+                npc.Name = i < names.Length ? names[i] : "Rookie " + (i + 1);
+                npc.Money = npc.MoneyMax = i < names.Length ? money[i] : 2500 - i * 40;
+                npc.Level = i < names.Length ? 3 + i : 1;
+                npc.WinCnt = i < names.Length ? 40 - i * 7 : 0;
                 npc.Tutorial = (sbyte)GameMgr.eMainTutorial.InsertName;
             }
         }
@@ -297,7 +298,7 @@ namespace DiceServer
             // deletes expired mail at login).
             a.AddMail("Welcome", "Welcome to the board! Here is a little something to start.", 30 * 86400,
                 Item(eMailItemKind.Gold, 13, 500), Item(eMailItemKind.Free_Dia, 11, 20));
-            List<MaterialTable.Base.Param> pieces = t.Material.Bases.FindAll(x => x.Drop && x.Channel == 1);
+            List<MaterialTable.Base.Param> pieces = t.Material.Bases.FindAll(x => x.Drop && x.Channel == 1 && t.PieceKind(x.Index) != GoodsType.Foothold);
             if (pieces.Count > 0)
             {
                 a.AddMail("Card pieces", "Some card pieces for your collection.", 14 * 86400,
@@ -406,7 +407,8 @@ namespace DiceServer
 
         /// <summary>
         /// What a box holds: gold between its bounds and its cards as pieces of the arena's
-        /// droppable materials (rare, epic and legend counts from grades 2, 3 and 4).
+        /// droppable materials (rare, epic and legend counts from grades 2, 3 and 4). Only
+        /// character and dice pieces: the client's box-open screen shows no other card.
         /// </summary>
         public List<UserInfo.sInvenInfo> RollBox(int boxId)
         {
@@ -422,7 +424,8 @@ namespace DiceServer
             {
                 items.Add(new UserInfo.sInvenInfo((int)GoodsType.Gold, gold));
             }
-            List<MaterialTable.Base.Param> pool = Tables.Material.Bases.FindAll(x => x.Drop && x.Channel <= Math.Max(1, box.Channel));
+            List<MaterialTable.Base.Param> pool = Tables.Material.Bases.FindAll(x => x.Drop && x.Channel <= Math.Max(1, box.Channel)
+                && (Tables.PieceKind(x.Index) == GoodsType.Character || Tables.PieceKind(x.Index) == GoodsType.Dice));
             if (pool.Count == 0)
             {
                 pool = Tables.Material.Bases;

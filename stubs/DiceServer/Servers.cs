@@ -14,6 +14,11 @@ namespace DiceServer
         private BattleServer battle;
         private QQOpenApi qqApi;
 
+        public WorldServer World
+        {
+            get { return world; }
+        }
+
         /// <summary>
         /// Login listens on loginPort (the port the shipped Config names); world and battle on
         /// free ports that the login and world replies hand to the client; the QQ open web API on

@@ -1,7 +1,8 @@
 // Stand-in for the game's servers: the world (lobby) server. Each request gets the reply the
 // client's LobbyServerProxy handler reads, worked out from the request and the account (prices
-// from the tables taken off, items added, mail marked, ...). Request bodies whose client structs
-// are internal are read field by field in their wire order.
+// from the tables taken off, items added, mail marked, ...). SendMail mails a user from outside
+// (the staff, an event) and tells the client (MSG_WS_ON_MAIL_NEW). Request bodies whose client
+// structs are internal are read field by field in their wire order.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -896,6 +897,21 @@ namespace DiceServer
         #endregion
 
         #region Mail
+
+        /// <summary>
+        /// A mail from outside the client's requests (the game's staff, an event): the user, when
+        /// online, is told (MSG_WS_ON_MAIL_NEW) and pages the list again.
+        /// </summary>
+        public void SendMail(int uid, string title, string text, params sMailItem[] items)
+        {
+            Connection c;
+            lock (store.Sync)
+            {
+                store.FindByUid(uid).AddMail(title, text, 30 * 86400, items);
+                online.TryGetValue(uid, out c);
+            }
+            c?.Send(new Reply(eNetMessageID.MSG_WS_ON_MAIL_NEW));
+        }
 
         /// <summary>
         /// Newest first, at most 64, strictly between idxMin and idxMax (0 = no bound).

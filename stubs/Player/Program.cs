@@ -2,7 +2,7 @@
 // loop and reads the user's input from standard input, one command a line:
 //   click NAME            what NGUI does on a tap: OnClick on the active object NAME (and so its UIButton.onClick)
 //   call TYPE.METHOD ...  the handler a scene's button is wired to (or an SDK stand-in's window), on the live component
-//   type NAME TEXT        UIInput.value of the active object NAME
+//   type NAME TEXT        UIInput.value of the active object NAME (a slider's value, 0 to 1)
 //   show                  the open dialogs and the text of the active labels
 //   wait SECONDS          lets the game run that long before the next command
 //   quit
@@ -19,6 +19,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
 
@@ -148,8 +149,19 @@ namespace Player
             go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
         }
 
+        /// <summary>
+        /// TYPE.METHOD on the first live TYPE; TYPE[TEXT].METHOD on the live TYPE that shows TEXT
+        /// in one of its labels (a row of a list: a card, a mail, a ranking line).
+        /// </summary>
         public static void Call(string text)
         {
+            string row = null;
+            Match rowMatch = Regex.Match(text, @"^(\w+)\[(.*?)\](\..*)$");
+            if (rowMatch.Success)
+            {
+                row = rowMatch.Groups[2].Value;
+                text = rowMatch.Groups[1].Value + rowMatch.Groups[3].Value;
+            }
             string[] parts = text.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             int dot = parts[0].LastIndexOf('.');
             string typeName = parts[0].Substring(0, dot);
@@ -162,10 +174,13 @@ namespace Player
                 Console.WriteLine("no type " + typeName);
                 return;
             }
-            UnityEngine.Object target = UnityEngine.Object.FindObjectOfType(type);
-            if (target == null)
+            object target = !typeof(Component).IsAssignableFrom(type) ? Held(type)
+                : row == null ? UnityEngine.Object.FindObjectOfType(type)
+                : UnityEngine.Object.FindObjectsOfType(type).FirstOrDefault(c => ((Component)c).GetComponentsInChildren<UILabel>()
+                    .Any(l => Regex.Replace(l.text, @"\[[^\]]*\]", "").Contains(row)));
+            if (target == null || target is UnityEngine.Object o && !o)
             {
-                Console.WriteLine("no live " + typeName);
+                Console.WriteLine("no live " + typeName + (row == null ? "" : " showing " + row));
                 return;
             }
             string[] args = parts.Skip(1).ToArray();
@@ -194,6 +209,26 @@ namespace Player
             }
         }
 
+        /// <summary>
+        /// A part of the game that is no component, as a live component holds it in a property
+        /// or field (the server links that ServerProxyMgr holds).
+        /// </summary>
+        private static object Held(System.Type type)
+        {
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            foreach (MonoBehaviour holder in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+            {
+                object part = holder.GetType().GetProperties(flags).Where(p => p.PropertyType == type && p.GetIndexParameters().Length == 0)
+                    .Select(p => p.GetValue(holder)).Concat(holder.GetType().GetFields(flags).Where(f => f.FieldType == type)
+                    .Select(f => f.GetValue(holder))).FirstOrDefault(v => v != null);
+                if (part != null)
+                {
+                    return part;
+                }
+            }
+            return null;
+        }
+
         public static void Type(string text)
         {
             string[] parts = text.Split(' ', 2);
@@ -203,11 +238,18 @@ namespace Player
                 Console.WriteLine("no active object " + parts[0]);
                 return;
             }
+            string value = parts.Length > 1 ? parts[1] : "";
+            UIProgressBar bar = go.GetComponents<UIProgressBar>().FirstOrDefault();
+            if (bar != null)
+            {
+                bar.value = float.Parse(value, CultureInfo.InvariantCulture);
+                return;
+            }
             UIInput field = go.GetComponentInChildren<UIInput>();
-            field.value = parts.Length > 1 ? parts[1] : "";
+            field.value = value;
         }
 
-        /// <summary>The open dialogs, the text of every active label, then the characters on screen.</summary>
+        /// <summary>The open dialogs, the text of every active label, sliders and toggles, then the characters on screen.</summary>
         public static string Show()
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
@@ -225,6 +267,19 @@ namespace Player
                     sb.AppendLine(label.name + ": " + label.text);
                 }
                 last = line;
+            }
+            // Sliders by their value and the toggles that are on (the options screen shows its
+            // settings this way).
+            foreach (UIProgressBar bar in UnityEngine.Object.FindObjectsOfType<UIProgressBar>())
+            {
+                sb.AppendLine("[slider] " + bar.name + " " + bar.value.ToString("0.##", CultureInfo.InvariantCulture));
+            }
+            foreach (UIToggle toggle in UnityEngine.Object.FindObjectsOfType<UIToggle>())
+            {
+                if (toggle.value)
+                {
+                    sb.AppendLine("[on] " + toggle.name);
+                }
             }
             // The 3D characters on screen (the lobby shows the deck in use this way).
             foreach (DiceClient.Pawn pawn in UnityEngine.Object.FindObjectsOfType<DiceClient.Pawn>())

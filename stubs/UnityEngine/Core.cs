@@ -12,8 +12,11 @@
 // stands for a prefab whose content is unknown. An object counts as placeholder when it or one of
 // its parents was made as one; clones of a placeholder are placeholders too. On a placeholder:
 //   - GetComponent<T>, GetComponent(Type) and GetComponentInChildren<T> of a concrete component
-//     it lacks add that component to it (an abstract type or an interface gives null); of the
-//     game's own scripts, the one named like the object is added where it fits the asked type,
+//     it lacks add that component to it (an abstract type or an interface gives null; it stands
+//     for one the prefab had all along, so on an inactive object that was awake before, one of
+//     whose components has had Awake, it gets Awake at once, as the prefab's own did); of the
+//     game's own scripts, the one named like the object (like the prefab it was made from, when
+//     the game renamed it) is added where it fits the asked type,
 //     and an object that holds a game script already is given no other (GetComponentInChildren
 //     then finds it on a blank child named after the script);
 //   - Transform.Find/FindChild of a missing child adds a blank placeholder child of that name;
@@ -27,6 +30,7 @@
 //         components, THREE blank parts (children named after the field and the index, 0 to 2:
 //         as many as the characters of a deck, which most fixed indexes and the loops that pair
 //         an array with the deck expect); of anything else, EMPTY (length 0);
+//       AnimationClip field -> a blank clip named after the field (length 0, as a missing clip);
 //       string -> "", [Serializable] class -> a new instance.
 //     Exception: a component added with AddComponent to a template (outside every scene) is what
 //     the asset file describes, so it is left as the file writes it.
@@ -213,6 +217,7 @@ namespace UnityEngine
         internal bool m_ActiveSelf = true;
         internal bool m_IsAsset;            // root of a template: in no scene, scripts do not run
         internal bool m_IsPlaceholder;      // made as placeholder art (children inherit it)
+        internal string m_PrefabName;       // placeholder made for this prefab (clones keep it)
         internal bool m_KeepOnLoad;         // DontDestroyOnLoad (roots only)
         internal bool m_Dying;              // being destroyed: OnDisable/OnDestroy under way
         internal string m_Scene;            // scene of a root object
@@ -264,6 +269,7 @@ namespace UnityEngine
         {
             GameObject go = new GameObject(name, true, null);
             go.m_IsPlaceholder = true;
+            go.m_PrefabName = name;
             return go;
         }
 
@@ -549,12 +555,12 @@ namespace UnityEngine
                 // A placeholder stands for a prefab named after its script: asked for a base of
                 // that script, it gets the script itself. One that holds a game script already is
                 // given no other (asking it is a question about what it is).
-                string own = GetName().Replace("(Clone)", "").Trim();
+                string own = (m_PrefabName ?? GetName()).Replace("(Clone)", "").Trim();
                 foreach (Type t in type.Assembly.GetTypes())
                 {
                     if (t.Name == own && type.IsAssignableFrom(t) && !t.IsAbstract)
                     {
-                        return AddComponentCore(t, true);
+                        return Engine.WakeLatePart(AddComponentCore(t, true));
                     }
                 }
                 if (m_Components.Exists(c => IsGameScript(c.GetType()) && !c.m_Destroyed))
@@ -566,7 +572,7 @@ namespace UnityEngine
             {
                 return null;
             }
-            return AddComponentCore(type, true);
+            return Engine.WakeLatePart(AddComponentCore(type, true));
         }
 
         // The game's own scripts, as against the engine's and the plug-ins' components.

@@ -84,6 +84,7 @@ namespace UnityEngine
             copy.m_ActiveSelf = source.m_ActiveSelf;
             copy.layer = source.layer;
             copy.m_IsPlaceholder = source.m_IsPlaceholder;
+            copy.m_PrefabName = source.m_PrefabName;
             copy.m_Transform.localPosition = source.m_Transform.localPosition;
             copy.m_Transform.localRotation = source.m_Transform.localRotation;
             copy.m_Transform.localScale = source.m_Transform.localScale;
@@ -393,6 +394,13 @@ namespace UnityEngine
                         if (part != null)
                         {
                             f.SetValue(c, part);
+                        }
+                    }
+                    else if (ft == typeof(AnimationClip))
+                    {
+                        if (!Object.IsAlive(value as Object))
+                        {
+                            f.SetValue(c, new AnimationClip(f.Name, 0f));
                         }
                     }
                     else if (value == null && !typeof(Object).IsAssignableFrom(ft))

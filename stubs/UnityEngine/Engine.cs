@@ -269,6 +269,21 @@ namespace UnityEngine
         }
 
         /// <summary>Calls Awake/OnEnable/OnDisable as the component's state asks.</summary>
+        /// <summary>
+        /// A part that placeholder art gains late (Core.cs): on an object that has been awake, it
+        /// wakes now even when the object is inactive.
+        /// </summary>
+        internal static Component WakeLatePart(Component c)
+        {
+            if (c != null && !c.m_Awoken && !c.m_Destroyed && c.m_GameObject.m_Components.Exists(o => o != c && o.m_Awoken))
+            {
+                c.m_Awoken = true;
+                s_Live.Add(c);
+                EngineMessages.Call(c, EngineMessages.Of(c.GetType()).Awake, null);
+            }
+            return c;
+        }
+
         internal static void RefreshState(Component c)
         {
             if (s_Suspend > 0 || c.m_Destroyed || c is Transform)

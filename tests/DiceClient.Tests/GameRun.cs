@@ -9,10 +9,11 @@ namespace DiceClient.Tests
     /// <summary>Starts the game as the Player does, on a fresh engine and a fresh saved-data folder.</summary>
     public static class GameRun
     {
-        public static void Start()
+        /// <summary>data: the saved-data folder of an earlier start, to start again on it.</summary>
+        public static void Start(string data = null)
         {
             Engine.Reset();
-            string data = Path.Combine(Path.GetTempPath(), "dice-tests-" + Guid.NewGuid().ToString("N"));
+            data = data ?? Path.Combine(Path.GetTempPath(), "dice-tests-" + Guid.NewGuid().ToString("N"));
             System.Environment.SetEnvironmentVariable("DICE_PERSISTENT", data);
             global::Player.Host.Start();
         }
@@ -47,9 +48,9 @@ namespace DiceClient.Tests
         }
 
         /// <summary>From a fresh start to the login screen, waiting for the version check.</summary>
-        public static void ToLogin()
+        public static void ToLogin(string data = null)
         {
-            Start();
+            Start(data);
             RunUntil(() => UnityEngine.Object.FindObjectOfType<TitleScene>() != null
                 && MonoSingleton<GameMgr>.Instance.GameTableData?.TutorialRewardData != null, 20f);
             RunUntil(() => false, 1f);
@@ -59,9 +60,9 @@ namespace DiceClient.Tests
         }
 
         /// <summary>Types the ID on the login screen and waits for the lobby.</summary>
-        public static bool LogIn(string id)
+        public static bool LogIn(string id, string data = null)
         {
-            ToLogin();
+            ToLogin(data);
             Do("type ipUserID " + id);
             Do("call UILogin.OnBtnNext");
             return RunUntil(() => Scene == "Lobby" && UnityEngine.Object.FindObjectOfType<UILobby>() != null, 30f)
