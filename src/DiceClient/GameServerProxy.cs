@@ -121,6 +121,7 @@ namespace DiceClient
             }
 
             MonoSingleton<LocalRePlay>.Instance.StampLog(LocalRePlay.Type.Server, protocol.ToString(), packet);
+            System.Console.WriteLine("DBGRECV " + protocol + " " + (packet.Length > 4 ? System.BitConverter.ToString(packet, 4) : ""));
                         
             // While rejoining, messages with ids up to 1513 are still part of the rejoin sequence.
             // The first message above that ends ReEnter mode, which re-enables relay handling and
@@ -604,17 +605,12 @@ namespace DiceClient
             size = Marshal.SizeOf(typeof(sOnReEnterRoom));
             data = br.ReadBytes(size);
             // The reply starts with a 2-byte error code. On failure the client goes back to the
-            // lobby and unlocks only after that connection completes.
+            // lobby on the lobby link it rejoined through, and unlocks.
             ushort errorCode = GetError(data);
             if (errorCode != 0)
             {
-                MonoSingleton<ServerProxyMgr>.Instance.ConnectServer(ServerProxyMgr.eType.Lobby
-                    , () =>
-                    {
-                        MonoSingleton<UIMgr>.Instance.ChangeScene("Lobby", "Lobby", "Prefab/UI/Scene/Lobby/UILobby.prefab");
-                        Unlock();
-                    });
-
+                MonoSingleton<UIMgr>.Instance.ChangeScene("Lobby", "Lobby", "Prefab/UI/Scene/Lobby/UILobby.prefab");
+                Unlock();
                 return;
             }
 

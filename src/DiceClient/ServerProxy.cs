@@ -129,8 +129,9 @@ namespace DiceClient
                 // packet held back by OnRecieve retry later.
                 UpdateQueue();
             }
-            catch (Exception)
+            catch (Exception dbgE)
             {
+                System.Console.WriteLine("DBGEXC " + dbgE);
                 Close();
                 OnDisconnect();
             }
@@ -381,6 +382,7 @@ namespace DiceClient
         /// </summary>
         public virtual void Send(byte[] packet)
         {
+            if (this is GameServerProxy) System.Console.WriteLine("DBGSEND " + (eNetMessageID)System.BitConverter.ToUInt16(packet, 2) + " " + (packet.Length > 4 ? System.BitConverter.ToString(packet, 4) : ""));
             // Replay and stand-alone modes never write to the socket.
             if (MonoSingleton<AppMgr>.Instance.ReplayMode)
             {

@@ -285,7 +285,7 @@ namespace DiceServer
                 if (!ended)
                 {
                     ended = true;
-                    server.OnMatchEnded(this, 0, 0, 0);
+                    server.OnMatchEnded(this, false, 0, 0, 0);
                 }
             }
             ended = true;
@@ -512,7 +512,7 @@ namespace DiceServer
                 {
                     // Nobody came: the match is dropped with no result.
                     ended = true;
-                    server.OnMatchEnded(this, 0, 0, 0);
+                    server.OnMatchEnded(this, false, 0, 0, 0);
                     throw new MatchOver();
                 }
                 BattleEvent ev;
@@ -958,7 +958,7 @@ namespace DiceServer
                 seat.Complete[p] = true;
             }
             carriages.Remove(carriage);
-            if (seat.CompleteCount >= PawnCount)
+            if (seat.CompleteCount >= Math.Min(PawnCount, server.PawnsHomeToWin))
             {
                 EndMatch(seat);
             }
@@ -1518,7 +1518,7 @@ namespace DiceServer
 
         /// <summary>
         /// The end of the match: the winner takes the pot; the end-game message carries the
-        /// result and the human seat's rewards; MatchEnded tells the world server.
+        /// result and the human seat's rewards, settled on the account by the world server first.
         /// </summary>
         private void EndMatch(BattleSeat winner)
         {
@@ -1544,6 +1544,14 @@ namespace DiceServer
             int exp = win ? 30 : 10;
             int box = win ? tables.WinBoxId(channel) : 0;
 
+            sbyte boxSlot = server.OnMatchEnded(this, win, money, exp, box);
+            ended = true;
+            if (pendingRejoin && humanLink != null)
+            {
+                // A client that asked to come back while the match was being decided.
+                humanLink.Send(new BattleMessage(eNetMessageID.MSG_BS_RE_ENTER_ROOM).U16(ErrMatchOver));
+            }
+
             sOnEndGame end = new sOnEndGame();
             end.win = win;
             end.winTeam = winner.Slot;
@@ -1554,14 +1562,11 @@ namespace DiceServer
             end.battleReward.rewardItemIndexs = new int[5];
             end.battleReward.rewardItemQtys = new int[5];
             end.battleReward.winTimeBoxIndex = box;
-            end.battleReward.timeBoxSlot = -1;
+            end.battleReward.timeBoxSlot = boxSlot;
             end.battleReward.changeCoinAll = money;
             end.battleReward.goalCnt = (sbyte)human.CompleteCount;
             end.battleReward.missionGoalCnt = (sbyte)human.CompleteCount;
             Send(new BattleMessage(eNetMessageID.MSG_BS_ON_END_GAME).Struct(end));
-
-            ended = true;
-            server.OnMatchEnded(this, money, exp, box);
             throw new MatchOver();
         }
 

@@ -20,6 +20,13 @@ namespace DiceServer
         /// </summary>
         public int MatchDelayMs = 1500;
 
+        /// <summary>
+        /// How many pawns a seat brings home to win (all of them unless a test wants a short
+        /// match), and the seed of the matches' dice and choices (random when 0).
+        /// </summary>
+        public int PawnsHomeToWin = BattleMatch.PawnCount;
+        public int Seed;
+
         private readonly object gate = new object();
         private readonly Dictionary<int, BattleMatch> matchesByKey = new Dictionary<int, BattleMatch>();
         private readonly Dictionary<int, QueueEntry> queue = new Dictionary<int, QueueEntry>();
@@ -37,10 +44,11 @@ namespace DiceServer
         public int Port { get; private set; }
 
         /// <summary>
-        /// Raised for the human seat when its match ends: uid, money won (negative = lost, the
-        /// stake included), exp gained, reward box id (0 none).
+        /// Set by the world server: puts the human seat's result on its account when its match
+        /// ends (uid, won, money won - negative = lost, the stake included -, exp gained, reward
+        /// box id, 0 none) and gives the box slot the box went into (-1 none).
         /// </summary>
-        public event Action<int, long, int, int> MatchEnded;
+        public Func<int, bool, long, int, int, sbyte> Settle;
 
         private class QueueEntry
         {
@@ -174,20 +182,17 @@ namespace DiceServer
                 }
                 while (matchesByKey.ContainsKey(key));
 
-                match = new BattleMatch(this, key, entry.Player, entry.Mode, entry.PlayerNum, entry.ChannelGold, random.Next());
+                match = new BattleMatch(this, key, entry.Player, entry.Mode, entry.PlayerNum, entry.ChannelGold, Seed != 0 ? Seed : random.Next());
                 matchesByKey[key] = match;
             }
             match.Start();
             entry.OnStart(match.Key);
         }
 
-        internal void OnMatchEnded(BattleMatch match, long money, int exp, int boxId)
+        internal sbyte OnMatchEnded(BattleMatch match, bool win, long money, int exp, int boxId)
         {
-            Action<int, long, int, int> handler = MatchEnded;
-            if (handler != null)
-            {
-                handler(match.HumanUid, money, exp, boxId);
-            }
+            Func<int, bool, long, int, int, sbyte> settle = Settle;
+            return settle != null ? settle(match.HumanUid, win, money, exp, boxId) : (sbyte)-1;
         }
 
         internal void Forget(BattleMatch match)
@@ -238,6 +243,12 @@ namespace DiceServer
             if (link.Match == null)
             {
                 // Nothing but auth (and ping) is taken before auth.
+                return;
+            }
+            if (link.Match.Ended && id == eNetMessageID.MSG_BS_RE_ENTER_ROOM)
+            {
+                // The match ended since the auth: there is no room to go back to.
+                link.Send(new BattleMessage(eNetMessageID.MSG_BS_RE_ENTER_ROOM).U16(BattleMatch.ErrMatchOver));
                 return;
             }
             link.Match.Post(BattleEvent.Message(link, id, body));

@@ -9,6 +9,12 @@ namespace DiceServer
         /// <summary>The accounts the servers share (lock Store.Sync to read or change them).</summary>
         public AccountStore Store { get; private set; }
 
+        /// <summary>The battle server, whose match settings a test may tune.</summary>
+        public BattleServer Battle
+        {
+            get { return battle; }
+        }
+
         private LoginServer login;
         private WorldServer world;
         private BattleServer battle;

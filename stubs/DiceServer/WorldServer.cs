@@ -33,7 +33,7 @@ namespace DiceServer
         {
             this.store = store;
             this.battle = battle;
-            battle.MatchEnded += OnMatchEnded;
+            battle.Settle = OnMatchEnded;
         }
 
         public void Start(int port)
@@ -73,26 +73,23 @@ namespace DiceServer
         /// <summary>
         /// A match's result (from the battle server, any thread) goes onto the account.
         /// </summary>
-        private void OnMatchEnded(int uid, long money, int exp, int boxId)
+        private sbyte OnMatchEnded(int uid, bool win, long money, int exp, int boxId)
         {
             lock (store.Sync)
             {
                 Account a = store.FindByUid(uid);
                 if (a == null)
                 {
-                    return;
+                    return -1;
                 }
                 a.AddMoney(money);
                 a.Exp += Math.Max(0, exp);
-                if (money > 0)
+                if (win)
                 {
                     a.WinCnt++;
                 }
-                if (boxId > 0)
-                {
-                    a.AddBox(boxId);
-                }
                 queued.Remove(uid);
+                return boxId > 0 ? a.AddBox(boxId) : (sbyte)-1;
             }
         }
 

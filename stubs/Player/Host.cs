@@ -25,21 +25,78 @@ namespace Player
             { "Play", new[] { typeof(PlaySceneMgr) } },
         };
 
+        /// <summary>
+        /// The arrays of the game's prefabs whose size a script relies on, where it is not the
+        /// placeholder rule's three (the script's own comment says so).
+        /// </summary>
+        public static readonly Dictionary<string, int> PartCounts = new Dictionary<string, int>
+        {
+            { "UIItemCardPanel.m_uiItemCard", 2 },   // "Assumes at least two cards ... a third card would throw"
+        };
+
+        /// <summary>
+        /// The parts of the game's prefabs that are hidden until the game shows them, where a
+        /// script reads their active state as "shown" (UIPlay.IsChanceCardOpen, ...).
+        /// </summary>
+        public static readonly string[] HiddenParts =
+        {
+            "UIPlay.uiChanceCardPanel",
+            "UIPlay.panelMoveSelect",
+        };
+
+        /// <summary>
+        /// The layers of the game's prefabs that its raycasts look for (by the script they hold):
+        /// a pawn is tapped on the Pawn layer (Player.SelectPawnOnBoard casts at layer 11).
+        /// </summary>
+        public static readonly Dictionary<string, int> Layers = new Dictionary<string, int>
+        {
+            { "Pawn", (int)eLayer.Pawn },
+        };
+
         /// <summary>Hands the scene table to the engine and loads "Title" first, as the build does.</summary>
         public static void Start()
         {
+            foreach (KeyValuePair<string, int> part in PartCounts)
+            {
+                GameObject.PlaceholderPartCounts[part.Key] = part.Value;
+            }
+            GameObject.PlaceholderHiddenParts.UnionWith(HiddenParts);
+            foreach (KeyValuePair<string, int> layer in Layers)
+            {
+                GameObject.PlaceholderLayers[layer.Key] = layer.Value;
+            }
             foreach (KeyValuePair<string, Type[]> scene in Scenes)
             {
                 Type[] scripts = scene.Value;
-                SceneManager.SceneTable[scene.Key] = () => BuildScene(scripts);
+                string name = scene.Key;
+                SceneManager.SceneTable[scene.Key] = () => BuildScene(name, scripts);
             }
             SceneManager.LoadScene("Title");
         }
 
-        private static void BuildScene(Type[] scripts)
+        private static void BuildScene(string sceneName, Type[] scripts)
         {
+            // The loading screen is UI only, and stays under the next scene while it loads (that
+            // is loaded on top of it): it has no main camera of its own.
+            if (sceneName == "Loading")
+            {
+                BuildScripts(scripts);
+                return;
+            }
             GameObject camera = new GameObject("Main Camera");
             camera.AddComponent<Camera>();
+            if (sceneName == "Play")
+            {
+                // The match scene's camera looks down on the board (centred on the origin) from
+                // the near side, so that the nodes are on the screen and a tap finds them.
+                camera.transform.position = new Vector3(0f, 12f, -5f);
+                camera.transform.rotation = Quaternion.Euler(67.4f, 0f, 0f);
+            }
+            BuildScripts(scripts);
+        }
+
+        private static void BuildScripts(Type[] scripts)
+        {
             foreach (Type script in scripts)
             {
                 GameObject go = (GameObject)UnityEngine.Object.Instantiate(GameObject.Placeholder(script.Name));

@@ -1,9 +1,12 @@
 // Stand-in for the Unity player program: the start. It plays the game's scenes, runs the player
 // loop and reads the user's input from standard input, one command a line:
-//   click NAME            what NGUI does on a tap: OnClick on the active object NAME (and so its UIButton.onClick)
+//   click NAME            what NGUI does on a tap: OnClick on the active object NAME (and so its UIButton.onClick);
+//                         on an object of the 3D scene (not under the UI) also the touch at its place on the
+//                         screen, which the game's own board code reads
 //   call TYPE.METHOD ...  the handler a scene's button is wired to (or an SDK stand-in's window), on the live component
 //   type NAME TEXT        UIInput.value of the active object NAME (a slider's value, 0 to 1)
-//   show                  the open dialogs and the text of the active labels
+//   show                  the open dialogs and the text of the active labels, the characters and the marked
+//                         board nodes
 //   wait SECONDS          lets the game run that long before the next command
 //   quit
 // The clock follows the wall clock; --speed N (or DICE_SPEED) runs it N times faster.
@@ -147,6 +150,26 @@ namespace Player
                 return;
             }
             go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+            Camera camera = Camera.main;
+            if (camera != null && !UnderPanel(go.transform))
+            {
+                Input.Tap(camera.WorldToScreenPoint(go.transform.position));
+            }
+        }
+
+        // An object of the UI: under the game's UI root (UIMgr) or an NGUI widget or panel.
+        private static bool UnderPanel(Transform t)
+        {
+            DiceClient.UIMgr ui = UnityEngine.Object.FindObjectOfType<DiceClient.UIMgr>();
+            GameObject root = ui != null ? ui.UIRoot : null;
+            for (; t != null; t = t.parent)
+            {
+                if (t.gameObject == root || t.gameObject.GetComponents<UIRect>().Length > 0)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         /// <summary>
@@ -281,10 +304,33 @@ namespace Player
                     sb.AppendLine("[on] " + toggle.name);
                 }
             }
-            // The 3D characters on screen (the lobby shows the deck in use this way).
+            // The 3D characters on screen (the lobby shows the deck in use this way); in a match,
+            // the seat and the board node of each, and the name a click taps it by.
             foreach (DiceClient.Pawn pawn in UnityEngine.Object.FindObjectsOfType<DiceClient.Pawn>())
             {
-                sb.AppendLine("[character] " + pawn.CharacterID);
+                DiceClient.Node node = pawn.Owner != null ? pawn.GetCurNode() : null;
+                sb.AppendLine("[character] " + pawn.CharacterID + (pawn.Owner != null ? " seat " + pawn.Owner.Slot : "")
+                    + (node != null ? " on " + node.name + " (" + pawn.transform.parent.name + "/" + pawn.name + ")" : ""));
+            }
+            // The chance boxes on the board, by the node they stand on.
+            DiceClient.Node[] nodes = UnityEngine.Object.FindObjectsOfType<DiceClient.Node>();
+            foreach (DiceClient.ChanceCardBox box in UnityEngine.Object.FindObjectsOfType<DiceClient.ChanceCardBox>())
+            {
+                Vector3 at = box.transform.position;
+                DiceClient.Node node = nodes.FirstOrDefault(n => Mathf.Abs(n.transform.position.x - at.x) < 0.01f && Mathf.Abs(n.transform.position.z - at.z) < 0.01f);
+                if (node != null)
+                {
+                    sb.AppendLine("[chance box] on " + node.name);
+                }
+            }
+            // The marks on the board's nodes: the number of a node a pawn may move to.
+            foreach (tk2dSprite mark in UnityEngine.Object.FindObjectsOfType<tk2dSprite>())
+            {
+                Transform parent = mark.transform.parent;
+                if (parent != null && parent.gameObject.GetComponents<DiceClient.Node>().Length > 0 && !string.IsNullOrEmpty(mark.CurrentSpriteName))
+                {
+                    sb.AppendLine("[node] " + parent.name + ": " + mark.CurrentSpriteName);
+                }
             }
             return sb.ToString();
         }

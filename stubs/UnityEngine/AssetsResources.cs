@@ -319,9 +319,19 @@ namespace UnityEngine
                     obj = AssetFiles.IsTextName(name)
                         ? AssetLoader.LoadFile(file, typeof(TextAsset), Path.GetFileNameWithoutExtension(name))
                         : AssetFiles.LoadAny(file, null);
-                    Debug.Log("AssetBundle " + this.name + ": loaded \"" + name + "\"");
+                    // A prefab's name never gives a text file of the same stem (a character's
+                    // animation events "Character_04.json" beside "Character_04.prefab").
+                    if (AssetLoader.TypeFromExtension(name) == typeof(GameObject) && !(obj is GameObject))
+                    {
+                        obj = null;
+                        file = null;
+                    }
+                    else
+                    {
+                        Debug.Log("AssetBundle " + this.name + ": loaded \"" + name + "\"");
+                    }
                 }
-                else
+                if (file == null)
                 {
                     Type type = AssetLoader.TypeFromExtension(name);
                     obj = type == null ? null : AssetLoader.CreateBlank(type, Path.GetFileNameWithoutExtension(name));

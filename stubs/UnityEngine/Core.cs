@@ -12,13 +12,14 @@
 // stands for a prefab whose content is unknown. An object counts as placeholder when it or one of
 // its parents was made as one; clones of a placeholder are placeholders too. On a placeholder:
 //   - GetComponent<T>, GetComponent(Type) and GetComponentInChildren<T> of a concrete component
-//     it lacks add that component to it (an abstract type or an interface gives null; it stands
-//     for one the prefab had all along, so on an inactive object that was awake before, one of
-//     whose components has had Awake, it gets Awake at once, as the prefab's own did); of the
+//     it lacks add that component to it (an abstract type or an interface gives null); of the
 //     game's own scripts, the one named like the object (like the prefab it was made from, when
 //     the game renamed it) is added where it fits the asked type,
 //     and an object that holds a game script already is given no other (GetComponentInChildren
-//     then finds it on a blank child named after the script);
+//     then finds it on a blank child named after the script); a component added so stands for
+//     one the prefab held, which woke when the object was first active: on an object that has
+//     been active (or a part made under one), it gets Awake at once, even if the game has
+//     hidden the object since;
 //   - Transform.Find/FindChild of a missing child adds a blank placeholder child of that name;
 //   - a component added to it gets its null serialized fields (public or [SerializeField], but
 //     not [HideInInspector], which scripts set themselves) filled the way a prefab file would:
@@ -29,7 +30,9 @@
 //       array or List<T> field -> the one rule for arrays and lists: of GameObjects or concrete
 //         components, THREE blank parts (children named after the field and the index, 0 to 2:
 //         as many as the characters of a deck, which most fixed indexes and the loops that pair
-//         an array with the deck expect); of anything else, EMPTY (length 0);
+//         an array with the deck expect); of the engine's art assets (Texture, Material...),
+//         three blank assets; of the engine's values (Color, Vector3...), three default values
+//         (the players' colors of a match); of anything else, EMPTY (length 0);
 //       AnimationClip field -> a blank clip named after the field (length 0, as a missing clip);
 //       string -> "", [Serializable] class -> a new instance.
 //     Exception: a component added with AddComponent to a template (outside every scene) is what
@@ -218,6 +221,7 @@ namespace UnityEngine
         internal bool m_IsAsset;            // root of a template: in no scene, scripts do not run
         internal bool m_IsPlaceholder;      // made as placeholder art (children inherit it)
         internal string m_PrefabName;       // placeholder made for this prefab (clones keep it)
+        internal bool m_WasActive;          // has been active in a scene (placeholder parts made under it inherit it)
         internal bool m_KeepOnLoad;         // DontDestroyOnLoad (roots only)
         internal bool m_Dying;              // being destroyed: OnDisable/OnDestroy under way
         internal string m_Scene;            // scene of a root object
@@ -265,6 +269,20 @@ namespace UnityEngine
         /// Engine stand-in: a blank placeholder template named after a missing prefab (see the
         /// top of this file). It is in no scene; Instantiate makes live copies of it.
         /// </summary>
+        /// <summary>
+        /// What the host knows of its prefabs where the scripts rely on it, by "Script.field":
+        /// the part counts of some arrays (others follow the rule at the top of this file), and
+        /// the parts the prefab keeps hidden until the game shows them (others start active).
+        /// </summary>
+        public static readonly Dictionary<string, int> PlaceholderPartCounts = new Dictionary<string, int>();
+        public static readonly HashSet<string> PlaceholderHiddenParts = new HashSet<string>();
+
+        /// <summary>
+        /// The layer of the prefabs that hold a given script (by the script's name), where the
+        /// game's raycasts look for them on it; other placeholder art is on the default layer.
+        /// </summary>
+        public static readonly Dictionary<string, int> PlaceholderLayers = new Dictionary<string, int>();
+
         public static GameObject Placeholder(string name)
         {
             GameObject go = new GameObject(name, true, null);
@@ -560,7 +578,7 @@ namespace UnityEngine
                 {
                     if (t.Name == own && type.IsAssignableFrom(t) && !t.IsAbstract)
                     {
-                        return Engine.WakeLatePart(AddComponentCore(t, true));
+                        return AddPrefabPart(t);
                     }
                 }
                 if (m_Components.Exists(c => IsGameScript(c.GetType()) && !c.m_Destroyed))
@@ -572,7 +590,23 @@ namespace UnityEngine
             {
                 return null;
             }
-            return Engine.WakeLatePart(AddComponentCore(type, true));
+            return AddPrefabPart(type);
+        }
+
+        // Added on asking, it stands for a component the prefab held from the start: it has woken.
+        private Component AddPrefabPart(Type type)
+        {
+            Component c = AddComponentCore(type, true);
+            int layer;
+            if (c != null && PlaceholderLayers.TryGetValue(type.Name, out layer))
+            {
+                m_Layer = layer;
+            }
+            if (c != null)
+            {
+                Engine.WakeAsPrefabPart(c);
+            }
+            return c;
         }
 
         // The game's own scripts, as against the engine's and the plug-ins' components.

@@ -19,7 +19,7 @@ namespace UnityEngine
     internal static class CoreCloner
     {
         private const int MaxDepth = 7;
-        private const int FillMaxDepth = 3;
+        private const int FillMaxDepth = 8;
         private const BindingFlags Declared = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         private static readonly Dictionary<Type, FieldInfo[]> s_Fields = new Dictionary<Type, FieldInfo[]>();
         private static readonly Dictionary<Type, bool> s_Serializable = new Dictionary<Type, bool>();
@@ -315,6 +315,7 @@ namespace UnityEngine
         {
             GameObject child = new GameObject(n, false, go.m_Transform);
             child.m_IsPlaceholder = true;
+            child.m_WasActive = go.m_WasActive;
             child.layer = go.layer;
             return child;
         }
@@ -331,24 +332,52 @@ namespace UnityEngine
             return NewPlaceholderChild(go, n);
         }
 
-        // Arrays and lists of objects or components hold this many blank parts, as many as the
-        // characters of a deck; those of other elements are empty.
+        // Arrays and lists of objects, components or the engine's art assets (textures,
+        // materials) hold this many blank parts, as many as the characters of a deck; those of
+        // the engine's values (colors, vectors) as many default values; those of other elements
+        // are empty.
         private const int PartCount = 3;
 
         private static bool IsPart(Type et)
         {
             return et == typeof(GameObject) || (typeof(Component).IsAssignableFrom(et) && !et.IsAbstract
-                && et != typeof(Component) && et != typeof(Behaviour) && et != typeof(MonoBehaviour));
+                && et != typeof(Component) && et != typeof(Behaviour) && et != typeof(MonoBehaviour))
+                || (typeof(Object).IsAssignableFrom(et) && !typeof(Component).IsAssignableFrom(et)
+                && et != typeof(Object) && et.Assembly == typeof(Object).Assembly);
+        }
+
+        private static int PartCountOf(FieldInfo f, Type et)
+        {
+            int count;
+            if (GameObject.PlaceholderPartCounts.TryGetValue(f.DeclaringType.Name + "." + f.Name, out count))
+            {
+                return count;
+            }
+            return IsPart(et) || (et.IsValueType && !et.IsEnum && et.Assembly == typeof(Object).Assembly) ? PartCount : 0;
         }
 
         private static object PartFor(GameObject owner, string name, Type et)
         {
+            if (et != typeof(GameObject) && !typeof(Component).IsAssignableFrom(et))
+            {
+                return AssetLoader.CreateBlank(et, name);
+            }
             GameObject child = ChildFor(owner, name);
             if (et == typeof(GameObject))
             {
                 return child;
             }
             return et == typeof(Transform) ? child.m_Transform : child.GetComponent(et);
+        }
+
+        // A part its prefab keeps hidden has never been shown.
+        private static void Hide(GameObject part, bool hidden)
+        {
+            if (hidden)
+            {
+                part.SetActive(false);
+                part.m_WasActive = false;
+            }
         }
 
         /// <summary>Fills the null serialized fields of a component added to placeholder art.</summary>
@@ -375,11 +404,14 @@ namespace UnityEngine
                     }
                     Type ft = f.FieldType;
                     object value = f.GetValue(c);
+                    bool hidden = GameObject.PlaceholderHiddenParts.Contains(f.DeclaringType.Name + "." + f.Name);
                     if (ft == typeof(GameObject))
                     {
                         if (!Object.IsAlive(value as Object))
                         {
-                            f.SetValue(c, ChildFor(c.m_GameObject, f.Name));
+                            GameObject child = ChildFor(c.m_GameObject, f.Name);
+                            Hide(child, hidden);
+                            f.SetValue(c, child);
                         }
                     }
                     else if (typeof(Component).IsAssignableFrom(ft))
@@ -390,6 +422,7 @@ namespace UnityEngine
                             continue;
                         }
                         GameObject child = ChildFor(c.m_GameObject, f.Name);
+                        Hide(child, hidden);
                         Component part = ft == typeof(Transform) ? child.m_Transform : child.GetComponent(ft);
                         if (part != null)
                         {
@@ -412,8 +445,8 @@ namespace UnityEngine
                         else if (ft.IsArray)
                         {
                             Type et = ft.GetElementType();
-                            Array array = Array.CreateInstance(et, IsPart(et) ? PartCount : 0);
-                            for (int i = 0; i < array.Length; i++)
+                            Array array = Array.CreateInstance(et, PartCountOf(f, et));
+                            for (int i = 0; IsPart(et) && i < array.Length; i++)
                             {
                                 array.SetValue(PartFor(c.m_GameObject, f.Name + i, et), i);
                             }
@@ -422,9 +455,10 @@ namespace UnityEngine
                         else if (ListElement(ft) != null)
                         {
                             System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(ft);
-                            for (int i = 0; IsPart(ListElement(ft)) && i < PartCount; i++)
+                            Type et = ListElement(ft);
+                            for (int i = 0; i < PartCountOf(f, et); i++)
                             {
-                                list.Add(PartFor(c.m_GameObject, f.Name + i, ListElement(ft)));
+                                list.Add(IsPart(et) ? PartFor(c.m_GameObject, f.Name + i, et) : Activator.CreateInstance(et));
                             }
                             f.SetValue(c, list);
                         }

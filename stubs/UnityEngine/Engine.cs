@@ -163,6 +163,7 @@ namespace UnityEngine
             s_QuitRequested = false;
             s_Quit = false;
             Time.Reset();
+            Input.Reset();
             SceneManager.Reset();
         }
 
@@ -269,21 +270,6 @@ namespace UnityEngine
         }
 
         /// <summary>Calls Awake/OnEnable/OnDisable as the component's state asks.</summary>
-        /// <summary>
-        /// A part that placeholder art gains late (Core.cs): on an object that has been awake, it
-        /// wakes now even when the object is inactive.
-        /// </summary>
-        internal static Component WakeLatePart(Component c)
-        {
-            if (c != null && !c.m_Awoken && !c.m_Destroyed && c.m_GameObject.m_Components.Exists(o => o != c && o.m_Awoken))
-            {
-                c.m_Awoken = true;
-                s_Live.Add(c);
-                EngineMessages.Call(c, EngineMessages.Of(c.GetType()).Awake, null);
-            }
-            return c;
-        }
-
         internal static void RefreshState(Component c)
         {
             if (s_Suspend > 0 || c.m_Destroyed || c is Transform)
@@ -329,6 +315,22 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// A component that placeholder art gains when asked for it stands for one its prefab
+        /// held: that one woke when the object was first active, even if the game hid it since.
+        /// So on an object that has been active in a scene it wakes now, active or not.
+        /// </summary>
+        internal static void WakeAsPrefabPart(Component c)
+        {
+            if (s_Suspend > 0 || c.m_Destroyed || c.m_Awoken || c is Transform || !c.m_GameObject.InScene() || !c.m_GameObject.m_WasActive)
+            {
+                return;
+            }
+            c.m_Awoken = true;
+            s_Live.Add(c);
+            EngineMessages.Call(c, EngineMessages.Of(c.GetType()).Awake, null);
+        }
+
         private static bool IsActiveForLife(Component c)
         {
             GameObject go = c.m_GameObject;
@@ -340,6 +342,10 @@ namespace UnityEngine
             if (s_Suspend > 0 || go.m_Destroyed)
             {
                 return;
+            }
+            if (!go.m_WasActive && go.activeInHierarchy && go.InScene())
+            {
+                go.m_WasActive = true;
             }
             foreach (Component c in go.m_Components.ToArray())
             {

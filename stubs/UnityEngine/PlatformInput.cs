@@ -1,5 +1,7 @@
 // Stand-in for Unity's Input, KeyCode, Touch and TouchPhase (UnityEngine): this machine has no
-// keyboard, mouse or touch screen attached to the game, so nothing is ever pressed.
+// keyboard, mouse or touch screen attached to the game. The host may tap a screen point (Tap):
+// the press is down during the next frame only, as the mouse's first button and as the first
+// touch (phase Began); the mouse stays where the last tap was.
 namespace UnityEngine
 {
     public enum KeyCode
@@ -31,9 +33,29 @@ namespace UnityEngine
 
     public static class Input
     {
-        public static int touchCount { get { return 0; } }
+        private static Vector3 s_Position;
+        private static int s_TapFrame = -1;
 
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        /// <summary>The host's tap at a screen point, down during the next frame.</summary>
+        public static void Tap(Vector3 screenPosition)
+        {
+            s_Position = new Vector3(screenPosition.x, screenPosition.y, 0f);
+            s_TapFrame = Time.frameCount + 1;
+        }
+
+        internal static void Reset()
+        {
+            s_TapFrame = -1;
+        }
+
+        private static bool Tapping
+        {
+            get { return Time.frameCount == s_TapFrame; }
+        }
+
+        public static int touchCount { get { return Tapping ? 1 : 0; } }
+
+        public static Vector3 mousePosition { get { return s_Position; } }
 
         public static bool GetKey(KeyCode key)
         {
@@ -47,13 +69,18 @@ namespace UnityEngine
 
         public static bool GetMouseButtonDown(int button)
         {
-            return false;
+            return button == 0 && Tapping;
         }
 
         public static Touch GetTouch(int index)
         {
-            // No touch is ever active; callers check touchCount first.
-            return default(Touch);
+            Touch touch = new Touch();
+            if (index == 0 && Tapping)
+            {
+                touch.position = new Vector2(s_Position.x, s_Position.y);
+                touch.phase = TouchPhase.Began;
+            }
+            return touch;
         }
     }
 }

@@ -20,6 +20,12 @@ public class tk2dBaseSprite : MonoBehaviour
     {
         this.spriteName = spriteName;
     }
+
+    /// <summary>The sprite shown (the host's show prints it).</summary>
+    public string CurrentSpriteName
+    {
+        get { return spriteName; }
+    }
 }
 
 public class tk2dSprite : tk2dBaseSprite
