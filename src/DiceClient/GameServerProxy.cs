@@ -121,7 +121,6 @@ namespace DiceClient
             }
 
             MonoSingleton<LocalRePlay>.Instance.StampLog(LocalRePlay.Type.Server, protocol.ToString(), packet);
-            System.Console.WriteLine("DBGRECV " + protocol + " " + (packet.Length > 4 ? System.BitConverter.ToString(packet, 4) : ""));
                         
             // While rejoining, messages with ids up to 1513 are still part of the rejoin sequence.
             // The first message above that ends ReEnter mode, which re-enables relay handling and

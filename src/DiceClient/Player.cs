@@ -2413,7 +2413,6 @@ namespace DiceClient
         /// </summary>
         public void BtnChangePawn(Pawn pawn)
         {
-            System.Console.WriteLine("DBGBTN " + IsMine + IsMyTurn + " " + State + " pawn " + pawn.Index + " nomove " + pawn.IsNoMovement(nonActive: false) + " onboard " + pawn.IsOnBoard() + " cur " + CurrentPawn + " sap " + (succeededAttackPawn != null));
             if (IsMine == false || IsMyTurn == false)
                 return;
 

@@ -129,9 +129,8 @@ namespace DiceClient
                 // packet held back by OnRecieve retry later.
                 UpdateQueue();
             }
-            catch (Exception dbgE)
+            catch (Exception)
             {
-                System.Console.WriteLine("DBGEXC " + dbgE);
                 Close();
                 OnDisconnect();
             }
@@ -382,7 +381,6 @@ namespace DiceClient
         /// </summary>
         public virtual void Send(byte[] packet)
         {
-            if (this is GameServerProxy) System.Console.WriteLine("DBGSEND " + (eNetMessageID)System.BitConverter.ToUInt16(packet, 2) + " " + (packet.Length > 4 ? System.BitConverter.ToString(packet, 4) : ""));
             // Replay and stand-alone modes never write to the socket.
             if (MonoSingleton<AppMgr>.Instance.ReplayMode)
             {

@@ -42,6 +42,7 @@ namespace Player
         {
             "UIPlay.uiChanceCardPanel",
             "UIPlay.panelMoveSelect",
+            "UIPlay.uiOrdering",
         };
 
         /// <summary>

@@ -66,12 +66,9 @@ namespace DiceClient.Tests
         {
             servers.Battle.PawnsHomeToWin = 1;
             ToMatch("result-alice");
-            for (int i = 0; i < 30 && UnityEngine.Object.FindObjectOfType<UIPlayResult_2>() == null; i++)
+            for (int i = 0; i < 30 && UntilMyRoll(60f) && UnityEngine.Object.FindObjectOfType<UIPlayResult_2>() == null; i++)
             {
-                if (UntilMyRoll(60f))
-                {
-                    PlayMyRoll();
-                }
+                PlayMyRoll();
             }
             Assert.True(GameRun.RunUntil(() => UnityEngine.Object.FindObjectOfType<UIPlayResult_2>() != null, 20f));
             sOnEndGame end = MonoSingleton<GameMgr>.Instance.endGameRewardData;
@@ -133,7 +130,7 @@ namespace DiceClient.Tests
         }
 
         /// <summary>
-        /// Runs until the dice button is up for this seat, picking the first ordering card and
+        /// Runs until the dice button is up for this seat (or the result shows), picking the first ordering card and
         /// taking the item cards this seat gets on the way, as the player would.
         /// </summary>
         private static bool UntilMyRoll(float seconds)
@@ -142,7 +139,7 @@ namespace DiceClient.Tests
             {
                 if (UnityEngine.Object.FindObjectOfType<UIPlayResult_2>() != null)
                 {
-                    return false;
+                    return true;
                 }
                 UIPlay ui = UnityEngine.Object.FindObjectOfType<UIPlay>();
                 if (ui == null || Me == null)
