@@ -43,6 +43,7 @@ namespace Player
             "UIPlay.uiChanceCardPanel",
             "UIPlay.panelMoveSelect",
             "UIPlay.uiOrdering",
+            "UIPlay.m_uiItemCardPanel",
         };
 
         /// <summary>

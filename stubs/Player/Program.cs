@@ -332,6 +332,11 @@ namespace Player
                     sb.AppendLine("[node] " + parent.name + ": " + mark.CurrentSpriteName);
                 }
             }
+            // The nodes marked as places for a mine or a spring.
+            foreach (DiceClient.Node node in nodes.Where(n => n.IsPossibleToInstall))
+            {
+                sb.AppendLine("[node] " + node.name + ": install");
+            }
             return sb.ToString();
         }
     }
