@@ -66,11 +66,7 @@ namespace DiceClient.Tests
         {
             servers.Battle.PawnsHomeToWin = 1;
             ToMatch("result-alice");
-            for (int i = 0; i < 30 && UntilMyRoll(60f) && UnityEngine.Object.FindObjectOfType<UIPlayResult_2>() == null; i++)
-            {
-                PlayMyRoll();
-            }
-            Assert.True(GameRun.RunUntil(() => UnityEngine.Object.FindObjectOfType<UIPlayResult_2>() != null, 20f));
+            PlayToTheResult();
             sOnEndGame end = MonoSingleton<GameMgr>.Instance.endGameRewardData;
             UserInfo info = MonoSingleton<GameMgr>.Instance.MyInfo;
             long money = info.Money;
@@ -85,6 +81,21 @@ namespace DiceClient.Tests
             {
                 Assert.Equal(end.battleReward.winTimeBoxIndex, info.GetBoxBySlotNum(end.battleReward.timeBoxSlot).boxID);
             }
+        }
+
+        [Fact]
+        public void FromTheResultAnotherQuickMatchStarts()
+        {
+            servers.Battle.PawnsHomeToWin = 1;
+            ToMatch("again-alice");
+            PlayToTheResult();
+
+            PlayScene first = UnityEngine.Object.FindObjectOfType<PlayScene>();
+            GameRun.Do("call UIPlayResult_2.BtnQuickStart");
+            Assert.True(GameRun.RunUntil(() => UnityEngine.Object.FindObjectOfType<UIWaitingGame>() != null, 5f));
+            Assert.True(GameRun.RunUntil(() => UnityEngine.Object.FindObjectOfType<PlayScene>() != null && UnityEngine.Object.FindObjectOfType<PlayScene>() != first, 30f));
+            Assert.True(UntilMyRoll(60f));
+            Assert.NotNull(PlayMyRoll());
         }
 
         [Fact]
@@ -127,6 +138,16 @@ namespace DiceClient.Tests
             ToLobby(id);
             GameRun.Do("call UILobby.OnBtnPlay");
             Assert.True(GameRun.RunUntil(() => GameRun.Scene == "Play" && UnityEngine.Object.FindObjectOfType<PlayScene>() != null, 30f));
+        }
+
+        /// <summary>Plays this seat's rolls until the match's result shows.</summary>
+        private static void PlayToTheResult()
+        {
+            for (int i = 0; i < 30 && UntilMyRoll(60f) && UnityEngine.Object.FindObjectOfType<UIPlayResult_2>() == null; i++)
+            {
+                PlayMyRoll();
+            }
+            Assert.True(GameRun.RunUntil(() => UnityEngine.Object.FindObjectOfType<UIPlayResult_2>() != null, 20f));
         }
 
         /// <summary>
