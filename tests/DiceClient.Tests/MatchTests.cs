@@ -84,12 +84,17 @@ namespace DiceClient.Tests
         }
 
         [Fact]
-        public void FromTheResultAnotherQuickMatchStarts()
+        public void ALostMatchOffersAnotherQuickMatchThatStarts()
         {
+            // With this seed a server seat brings its pawn home first.
+            servers.Battle.Seed = 3;
             servers.Battle.PawnsHomeToWin = 1;
             ToMatch("again-alice");
             PlayToTheResult();
+            Assert.False(MonoSingleton<GameMgr>.Instance.endGameRewardData.win);
 
+            GameRun.Do("call UIPlayResult_2.BtnToReward");
+            Assert.True(UnityEngine.Object.FindObjectOfType<UIPlayResult_2>().btnQuickStart.gameObject.activeSelf);
             PlayScene first = UnityEngine.Object.FindObjectOfType<PlayScene>();
             GameRun.Do("call UIPlayResult_2.BtnQuickStart");
             Assert.True(GameRun.RunUntil(() => UnityEngine.Object.FindObjectOfType<UIWaitingGame>() != null, 5f));
