@@ -44,6 +44,7 @@ namespace Player
             "UIPlay.panelMoveSelect",
             "UIPlay.uiOrdering",
             "UIPlay.m_uiItemCardPanel",
+            "UISkill.btnSkillOn",
         };
 
         /// <summary>
