@@ -1107,8 +1107,10 @@ namespace DiceServer
                 case eAction.InstallMine:
                 case eAction.InstallSpring:
                     {
+                        // Any empty node but the start takes it, as the client offers them
+                        // (Board.ShowInstallNode); the server's own seats pick a plain one.
                         int node = targetNode;
-                        if (!BattleBoard.IsPlainNode(node) || mines.Contains(node) || springs.Contains(node) || CarriageAtAny(node) != null || chanceBoxes.ContainsKey(node))
+                        if (node <= 0 || node >= BattleBoard.NodeCount || mines.Contains(node) || springs.Contains(node) || CarriageAtAny(node) != null || chanceBoxes.ContainsKey(node))
                         {
                             node = FreeNode();
                         }

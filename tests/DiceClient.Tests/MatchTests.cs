@@ -84,6 +84,22 @@ namespace DiceClient.Tests
         }
 
         [Fact]
+        public void AnItemCardThePlayerUsesPutsItsMineOnTheChosenNode()
+        {
+            ToMatch("item-alice");
+            Assert.True(UntilMyRoll(60f));
+            // With this seed the first card in hand lays a mine (a corner node, which the client
+            // offers too).
+            GameRun.Do("call UIItemCardSlot.OnBtnClick");
+            GameRun.Do("call UIItemCardPanel.OnBtnOk");
+            GameRun.RunUntil(() => false, 0.5f);
+            Assert.Contains("[node] Node15: install", global::Player.Commands.Show());
+            GameRun.Do("click Node15");
+            Node node = UnityEngine.GameObject.Find("Node15").GetComponent<Node>();
+            Assert.True(GameRun.RunUntil(() => node.MineOn && Me.ListItemCardId.Count == 1, 10f));
+        }
+
+        [Fact]
         public void ALostMatchOffersAnotherQuickMatchThatStarts()
         {
             // With this seed a server seat brings its pawn home first.
@@ -156,8 +172,8 @@ namespace DiceClient.Tests
         }
 
         /// <summary>
-        /// Runs until the dice button is up for this seat (or the result shows), picking the first ordering card and
-        /// taking the item cards this seat gets on the way, as the player would.
+        /// Runs until the dice button is up for this seat (or the result shows), picking the first
+        /// ordering card and taking the item cards this seat gets on the way, as the player would.
         /// </summary>
         private static bool UntilMyRoll(float seconds)
         {
