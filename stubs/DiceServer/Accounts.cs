@@ -163,6 +163,12 @@ namespace DiceServer
         private readonly Random random = new Random();
         private int nextUid = 10001;
 
+        /// <summary>
+        /// The tutorial step a new account starts at: the Config table's StartTutorial row (95, past
+        /// the in-game tutorial), or 0 (into it) when a test or the Player's --tutorial sets it.
+        /// </summary>
+        public int StartTutorial;
+
         public static int Now
         {
             get { return Helper.GetSecondTime(DateTime.UtcNow); }
@@ -171,6 +177,7 @@ namespace DiceServer
         public AccountStore(Tables tables)
         {
             Tables = tables;
+            StartTutorial = tables.User("StartTutorial", (int)GameMgr.eMainTutorial.NoTutorial);
             // Other players, so another player's profile and the ranking have rows: five named
             // ones, then enough rookies below them that the ranking has a second page.
             string[] names = { "Lucky Seven", "Snake Eyes", "Boxcars", "Roll Master", "Yut King" };
@@ -221,7 +228,7 @@ namespace DiceServer
             a.FreeDia = t.User("StartDia", 100);
             // The start step of the tutorial: 0 takes the client into the first play tutorial,
             // 95 (its end) into the lobby, where the nickname step follows.
-            a.Tutorial = (sbyte)t.User("StartTutorial", (int)GameMgr.eMainTutorial.NoTutorial);
+            a.Tutorial = (sbyte)StartTutorial;
             a.ChannelNotice = 1;
             int now = Now;
             a.FreeBoxDate = now - 8 * 3600;

@@ -45,6 +45,16 @@ namespace Player
         };
 
         /// <summary>
+        /// The fields of the game's prefabs that are empty until the script sets them, where a
+        /// blank part would count as real: a pawn under a player's object is tapped as his.
+        /// </summary>
+        public static readonly string[] EmptyFields =
+        {
+            "Player.AutoSkillTargetPawn",
+            "Player.succeededAttackPawn",
+        };
+
+        /// <summary>
         /// The layers of the game's prefabs that its raycasts look for (by the script they hold):
         /// a pawn is tapped on the Pawn layer (Player.SelectPawnOnBoard casts at layer 11).
         /// </summary>
@@ -61,6 +71,7 @@ namespace Player
                 GameObject.PlaceholderPartCounts[part.Key] = part.Value;
             }
             GameObject.PlaceholderHiddenParts.UnionWith(HiddenParts);
+            GameObject.PlaceholderEmptyFields.UnionWith(EmptyFields);
             foreach (KeyValuePair<string, int> layer in Layers)
             {
                 GameObject.PlaceholderLayers[layer.Key] = layer.Value;

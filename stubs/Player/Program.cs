@@ -12,7 +12,8 @@
 // The clock follows the wall clock; --speed N (or DICE_SPEED) runs it N times faster.
 // The stand-in servers start in the same process on 127.0.0.1 (login on port 3320, as the shipped
 // Config names it; the QQ open web API's stand-in on 3321, where WWW sends that API's host);
-// --no-server leaves them out, for servers started apart.
+// --no-server leaves them out, for servers started apart. --tutorial starts a new account at
+// tutorial step 0 (into the in-game tutorial) in place of the Config table's StartTutorial row.
 // --publisher NAME loads the Config asset System/Config.NAME (e.g. QUICKSDK, QQ_HALL) in place of
 // System/Config. A first argument that is no option is the QQ hall's launch argument
 // (ID:openid,Key:openkey,PID:pid), which the game reads itself.
@@ -70,6 +71,10 @@ namespace Player
             reader.Start();
 
             DiceServer.Servers servers = Array.IndexOf(args, "--no-server") < 0 ? DiceServer.Servers.Start() : null;
+            if (servers != null && Array.IndexOf(args, "--tutorial") >= 0)
+            {
+                servers.Store.StartTutorial = (int)DiceClient.GameMgr.eMainTutorial.NoTutorial;
+            }
             WWW.HostRedirects[new Uri(DiceClient.QQGameOpenAPI.API_BASE_URLS[0]).Host] = "127.0.0.1:" + (servers != null ? servers.QQApiPort : 3321);
             Host.Start();
             Stopwatch clock = Stopwatch.StartNew();

@@ -278,6 +278,12 @@ namespace UnityEngine
         public static readonly HashSet<string> PlaceholderHiddenParts = new HashSet<string>();
 
         /// <summary>
+        /// The fields, by "Script.field", that the prefab leaves empty because the script sets
+        /// them itself at run time (as [HideInInspector] says of others): they get no part.
+        /// </summary>
+        public static readonly HashSet<string> PlaceholderEmptyFields = new HashSet<string>();
+
+        /// <summary>
         /// The layer of the prefabs that hold a given script (by the script's name), where the
         /// game's raycasts look for them on it; other placeholder art is on the default layer.
         /// </summary>

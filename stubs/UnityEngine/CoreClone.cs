@@ -398,7 +398,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in SerializedFields(type))
                 {
-                    if (f.IsDefined(typeof(HideInInspector), true))
+                    if (f.IsDefined(typeof(HideInInspector), true) || GameObject.PlaceholderEmptyFields.Contains(f.DeclaringType.Name + "." + f.Name))
                     {
                         continue;
                     }
