@@ -55,6 +55,16 @@ namespace Player
         };
 
         /// <summary>
+        /// The parts of the game's prefabs that sit beside the script's object, not inside it,
+        /// where the script hides the one and not the other: a pawn card's skill card stays up
+        /// while the pawn is on the board (UIPlayerInfo hides each of them apart).
+        /// </summary>
+        public static readonly string[] SideParts =
+        {
+            "UIPawn.uiSkill",
+        };
+
+        /// <summary>
         /// The layers of the game's prefabs that its raycasts look for (by the script they hold):
         /// a pawn is tapped on the Pawn layer (Player.SelectPawnOnBoard casts at layer 11).
         /// </summary>
@@ -72,6 +82,7 @@ namespace Player
             }
             GameObject.PlaceholderHiddenParts.UnionWith(HiddenParts);
             GameObject.PlaceholderEmptyFields.UnionWith(EmptyFields);
+            GameObject.PlaceholderSideParts.UnionWith(SideParts);
             foreach (KeyValuePair<string, int> layer in Layers)
             {
                 GameObject.PlaceholderLayers[layer.Key] = layer.Value;

@@ -284,6 +284,12 @@ namespace UnityEngine
         public static readonly HashSet<string> PlaceholderEmptyFields = new HashSet<string>();
 
         /// <summary>
+        /// The parts, by "Script.field", that the prefab keeps beside the script's object, not
+        /// inside it: they are made under the object's parent, named "object.field".
+        /// </summary>
+        public static readonly HashSet<string> PlaceholderSideParts = new HashSet<string>();
+
+        /// <summary>
         /// The layer of the prefabs that hold a given script (by the script's name), where the
         /// game's raycasts look for them on it; other placeholder art is on the default layer.
         /// </summary>

@@ -370,6 +370,18 @@ namespace UnityEngine
             return et == typeof(Transform) ? child.m_Transform : child.GetComponent(et);
         }
 
+        // The object a component field's part is made on: a child of the component's object, or
+        // of its parent for a part the prefab keeps beside it.
+        private static GameObject PartHolder(Component c, FieldInfo f)
+        {
+            Transform parent = c.m_GameObject.m_Transform.parent;
+            if (parent != null && GameObject.PlaceholderSideParts.Contains(f.DeclaringType.Name + "." + f.Name))
+            {
+                return ChildFor(parent.gameObject, c.m_GameObject.name + "." + f.Name);
+            }
+            return ChildFor(c.m_GameObject, f.Name);
+        }
+
         // A part its prefab keeps hidden has never been shown.
         private static void Hide(GameObject part, bool hidden)
         {
@@ -421,7 +433,7 @@ namespace UnityEngine
                         {
                             continue;
                         }
-                        GameObject child = ChildFor(c.m_GameObject, f.Name);
+                        GameObject child = PartHolder(c, f);
                         Hide(child, hidden);
                         Component part = ft == typeof(Transform) ? child.m_Transform : child.GetComponent(ft);
                         if (part != null)
