@@ -42,6 +42,7 @@ namespace Player
         {
             "UIPlay.uiChanceCardPanel",
             "UIPlay.panelMoveSelect",
+            "UIPlay.m_uiItemCardPanel",
         };
 
         /// <summary>
