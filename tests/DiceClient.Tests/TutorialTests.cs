@@ -26,7 +26,6 @@ namespace DiceClient.Tests
             ToTutorial("tutor-alice");
             UserInfo info = MonoSingleton<GameMgr>.Instance.MyInfo;
             long money = info.Money, gold = info.Gold;
-            int pieces = info.GetMaterialCount(30002);
 
             // One pawn around the outer loop.
             Move("UIPlayerInfo1/lUIPawn0/btnPawn", "Node05");
@@ -82,7 +81,9 @@ namespace DiceClient.Tests
             info = MonoSingleton<GameMgr>.Instance.MyInfo;
             Assert.Equal(money + 4000, info.Money);
             Assert.Equal(gold + 1500, info.Gold);
-            Assert.Equal(pieces + 2, info.GetMaterialCount(30002));
+            // Ember's pieces: the first makes the character (the lobby creates it), one is left.
+            Assert.NotNull(info.GetCharacterInfo(9));
+            Assert.Equal(1, info.GetMaterialCount(10009));
             GameRun.Do("call LobbyScene.OnClickNextTutorialBtn");
             Assert.True(GameRun.RunUntil(() => UnityEngine.Object.FindObjectOfType<UIInsertNickname>() != null, 5f));
             lock (servers.Store.Sync)
