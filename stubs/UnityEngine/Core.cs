@@ -22,9 +22,12 @@
 //     hidden the object since;
 //   - Transform.Find/FindChild of a missing child adds a blank placeholder child of that name;
 //   - a component added to it gets its null serialized fields (public or [SerializeField], but
-//     not [HideInInspector], which scripts set themselves) filled the way a prefab file would:
+//     not [HideInInspector] nor those the host names empty, which scripts set themselves) filled
+//     the way a prefab file would:
 //       GameObject / Component field -> a blank placeholder child named after the field (an
-//         existing child of that name is reused), holding that component; the added components
+//         existing child of that name is reused; a Component part the host names as kept beside
+//         the object is a child of the object's parent, named "object.field"), holding that
+//         component; the added components
 //         fill their own fields in turn, three levels deep at most, and a component whose type is
 //         already being filled further up is added but not filled (no endless recursion);
 //       array or List<T> field -> the one rule for arrays and lists: of GameObjects or concrete
