@@ -48,6 +48,26 @@ namespace Player
         };
 
         /// <summary>
+        /// The fields of the game's prefabs that are empty until the script sets them, where a
+        /// blank part would count as real: a pawn under a player's object is tapped as his.
+        /// </summary>
+        public static readonly string[] EmptyFields =
+        {
+            "Player.AutoSkillTargetPawn",
+            "Player.succeededAttackPawn",
+        };
+
+        /// <summary>
+        /// The parts of the game's prefabs that sit beside the script's object, not inside it,
+        /// where the script hides the one and not the other: a pawn card's skill card stays up
+        /// while the pawn is on the board (UIPlayerInfo hides each of them apart).
+        /// </summary>
+        public static readonly string[] SideParts =
+        {
+            "UIPawn.uiSkill",
+        };
+
+        /// <summary>
         /// The layers of the game's prefabs that its raycasts look for (by the script they hold):
         /// a pawn is tapped on the Pawn layer (Player.SelectPawnOnBoard casts at layer 11).
         /// </summary>
@@ -64,6 +84,8 @@ namespace Player
                 GameObject.PlaceholderPartCounts[part.Key] = part.Value;
             }
             GameObject.PlaceholderHiddenParts.UnionWith(HiddenParts);
+            GameObject.PlaceholderEmptyFields.UnionWith(EmptyFields);
+            GameObject.PlaceholderSideParts.UnionWith(SideParts);
             foreach (KeyValuePair<string, int> layer in Layers)
             {
                 GameObject.PlaceholderLayers[layer.Key] = layer.Value;
