@@ -61,6 +61,8 @@ namespace DiceClient
             // consumed. Example: a header size of 12 leaves an 8-byte body.
             packetSize -= 4;
 
+            MonoSingleton<LocalRePlay>.Instance.StampLog(LocalRePlay.Type.Server, protocol.ToString(), packet);
+
             // Relay messages (chat bubbles, skill hints, score) are skipped while rejoining,
             // because the board is rebuilt from the rejoin snapshot.
             if (ReEnter == false)
@@ -540,6 +542,8 @@ namespace DiceClient
             {
                  // serverDate is read only on success. On error the body holds just the code.
                  sResBSAuth.serverDate = br.ReadInt32();
+                 // Local replay: the match is recorded from here on.
+                 MonoSingleton<LocalRePlay>.Instance.CreateLog();
             }
             else
             {

@@ -6,6 +6,7 @@ namespace DiceClient
     using System.Collections.Generic;
     using System.Globalization;
     using System.IO;
+    using System.Net;
     using System.Runtime.InteropServices;
     using UnityEngine;
 
@@ -134,29 +135,111 @@ namespace DiceClient
             get { return Application.persistentDataPath + "/" + this.logFileName + logStartTime.ToString(this.dateFormat); }
         }
 
-        string LoadLogPath
+        public string LoadLogPath
         {
             get { return Application.persistentDataPath + "/" + this.LoadLogFileName; }
         }
 
+        /// <summary>
+        /// Starts a log at FullPath: the recorded player (UID, PID, Name) first, then the stamps
+        /// as they come, so a match left half way still has its log.
+        /// </summary>
         public void CreateLog()
         {
+            this.logStartTime = DateTime.Now;
+            this.logIndex = 0;
+
+            this.logPlayer.UID = MonoSingleton<GameMgr>.Instance.MyInfo.UID;
+            this.logPlayer.PID = MonoSingleton<GameMgr>.Instance.MyInfo.PID;
+            this.logPlayer.Name = MonoSingleton<GameMgr>.Instance.MyInfo.Name;
+
+            using (BinaryWriter bw = new BinaryWriter(File.Open(this.FullPath, FileMode.Create)))
+            {
+                bw.Write(this.logPlayer.UID);
+                bw.Write(this.logPlayer.PID);
+                bw.Write(this.logPlayer.Name);
+            }
+
+            this.started = true;
         }
 
         public void StampLog(Type type, string eventID, byte[] data = null)
         {
+            // Outside a recorded match (and during a replay) nothing is stamped.
+            if (this.started == false)
+            {
+                return;
+            }
+
+            LogStamp logStamp = new LogStamp(this.logIndex++, type, DateTime.Now.ToString(this.dateFormat), eventID, data);
+            using (BinaryWriter bw = new BinaryWriter(File.Open(this.FullPath, FileMode.Append)))
+            {
+                logStamp.Write(bw);
+            }
         }
 
+        /// <summary>
+        /// Ends the recording and sends the log to the FTP server; the file is deleted only when
+        /// it got there and bDelete is set.
+        /// </summary>
         public void UploadLog(bool bDelete = true)
         {
+            if (this.started == false)
+            {
+                return;
+            }
+            this.started = false;
+
+            string fullPath = this.FullPath;
+            WebClient client = new WebClient();
+            client.Credentials = new NetworkCredential(FtpUserName, FtpUserPw);
+            client.UploadFileCompleted += (sender, e) =>
+            {
+                if (e.Error == null && bDelete)
+                {
+                    File.Delete(fullPath);
+                }
+            };
+            client.UploadFileAsync(new Uri("ftp://" + FTPURL + "/" + Path.GetFileName(fullPath)), fullPath);
         }
 
         public void LoadLog(string logPath)
         {
+            this.lLogStamp.Clear();
+
+            using (BinaryReader br = new BinaryReader(File.OpenRead(logPath)))
+            {
+                this.logPlayer.UID = br.ReadInt32();
+                this.logPlayer.PID = br.ReadString();
+                this.logPlayer.Name = br.ReadString();
+
+                while (br.BaseStream.Position < br.BaseStream.Length)
+                {
+                    this.lLogStamp.Add(new LogStamp(br));
+                }
+            }
         }
 
+        /// <summary>
+        /// Plays a log back with no server: the game server proxy is made without a socket, as
+        /// ReplayMode makes it, and the stored packets load the Play scene and play the match.
+        /// </summary>
         public void ProcessLog(string fullPath)
         {
+            if (this.processing)
+            {
+                return;
+            }
+
+            LoadLog(fullPath);
+
+            MonoSingleton<AppMgr>.Instance.ReplayMode = true;
+            // The recorded player replaces MyInfo, which holds no tutorial step; a rejoin plays
+            // the match the same way.
+            MonoSingleton<GameMgr>.Instance.SkipCheckTutorial = true;
+            MonoSingleton<ServerProxyMgr>.Instance.ConnectServer(ServerProxyMgr.eType.Game, null);
+
+            StartCoroutine(IEProcessLog());
         }
 
         /// <summary>

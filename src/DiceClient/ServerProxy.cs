@@ -80,6 +80,11 @@ namespace DiceClient
 
             if (this.socket == null || this.socket.Connected == false)
             {
+                // Local replay queues its packets on a proxy that has no socket.
+                if (MonoSingleton<AppMgr>.Instance.ReplayMode)
+                {
+                    UpdateQueue();
+                }
                 return;
             }
 

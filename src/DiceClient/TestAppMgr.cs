@@ -22,6 +22,8 @@ public class TestAppMgr : MonoBehaviour
 	}
 	public void RePlay()
 	{
+		// The log named by LocalRePlay.LoadLogFileName in the inspector.
+		MonoSingleton<LocalRePlay>.Instance.ProcessLog(MonoSingleton<LocalRePlay>.Instance.LoadLogPath);
 	}
 }
 }

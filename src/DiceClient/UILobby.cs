@@ -948,6 +948,14 @@ public class UILobby : UIDialog
 	
 	public void OnBtnReplay()
 	{
+		// The last match's log: the newest file the recording wrote (the names' hours are 12-hour).
+		string[] logs = System.IO.Directory.GetFiles(Application.persistentDataPath, MonoSingleton<LocalRePlay>.Instance.logFileName + "*");
+		if (logs.Length == 0)
+		{
+			return;
+		}
+		Array.Sort(logs, (a, b) => System.IO.File.GetLastWriteTime(a).CompareTo(System.IO.File.GetLastWriteTime(b)));
+		MonoSingleton<LocalRePlay>.Instance.ProcessLog(logs[logs.Length - 1]);
 	}
 
 	public void OnBtnBlueVip()
