@@ -258,6 +258,7 @@ namespace DiceClient
             playSceneLoaded = false;
 
             int logCnt = 0;
+            bool orderingShown = false;
 
             // With no stamps nothing is reset: no disconnect, and timeScale stays as it was.
             if (this.lLogStamp.Count == 0)
@@ -290,6 +291,17 @@ namespace DiceClient
                 if (logStamp.eventID == eNetMessageID.MSG_BS_ON_LOADING_END.ToString())
                 {
                     while (this.playSceneLoaded == false)
+                    {
+                        yield return null;
+                    }
+                }
+
+                // The user's first ordering card pick came once the intro had shown the cards;
+                // the replies to it wait for them the same way.
+                if (orderingShown == false && logStamp.type == Type.User && logStamp.eventID == eNetMessageID.MSG_BS_SELECT_ORDERING_CARD.ToString())
+                {
+                    orderingShown = true;
+                    while (GameObject.FindObjectOfType<UIPlay>().IsActiveOrderingCards() == false)
                     {
                         yield return null;
                     }
