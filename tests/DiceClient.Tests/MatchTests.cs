@@ -138,15 +138,15 @@ namespace DiceClient.Tests
             Assert.NotNull(PlayMyRoll());
         }
 
-        private static Player Me
+        internal static Player Me
         {
             get { return MonoSingleton<BasePlayScene>.Instance.GetPlayerBySlot(MonoSingleton<GameMgr>.Instance.MySlot); }
         }
 
         /// <summary>From a fresh start to the lobby of an account that has chosen its nickname.</summary>
-        private static void ToLobby(string id)
+        internal static void ToLobby(string id, string data = null)
         {
-            Assert.True(GameRun.LogIn(id));
+            Assert.True(GameRun.LogIn(id, data));
             GameRun.Do("call LobbyScene.OnClickNextTutorialBtn");
             Assert.True(GameRun.RunUntil(() => UnityEngine.Object.FindObjectOfType<UIInsertNickname>() != null, 5f));
             GameRun.RunUntil(() => false, 2f);
@@ -154,7 +154,7 @@ namespace DiceClient.Tests
             Assert.True(GameRun.RunUntil(() => !MonoSingleton<GameMgr>.Instance.IsTutorial(), 10f));
         }
 
-        private static void ToMatch(string id)
+        internal static void ToMatch(string id)
         {
             ToLobby(id);
             GameRun.Do("call UILobby.OnBtnPlay");
@@ -175,7 +175,7 @@ namespace DiceClient.Tests
         /// Runs until the dice button is up for this seat (or the result shows), picking the first
         /// ordering card and taking the item cards this seat gets on the way, as the player would.
         /// </summary>
-        private static bool UntilMyRoll(float seconds)
+        internal static bool UntilMyRoll(float seconds)
         {
             return GameRun.RunUntil(() =>
             {
@@ -205,7 +205,7 @@ namespace DiceClient.Tests
         /// first on the board, else the first pawn card), then tap the marked node with the
         /// highest number. Gives the node's name, null when no move was offered.
         /// </summary>
-        private static string PlayMyRoll()
+        internal static string PlayMyRoll()
         {
             GameRun.Do("call UIRollTheDice.OnPress true");
             GameRun.RunUntil(() => false, 0.3f);

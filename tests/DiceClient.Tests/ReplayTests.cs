@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using DiceClient;
 using Xunit;
 
@@ -25,30 +24,22 @@ namespace DiceClient.Tests
         [Fact]
         public void AMatchIsRecordedAndTheLobbysReplayPlaysItBackWithNoServer()
         {
-            ToLobby("replay-alice");
+            MatchTests.ToMatch("replay-alice");
             string data = UnityEngine.Application.persistentDataPath;
-            GameRun.Do("call UILobby.OnBtnPlay");
-            Assert.True(GameRun.RunUntil(() => GameRun.Scene == "Play" && UnityEngine.Object.FindObjectOfType<PlayScene>() != null, 30f));
-            Assert.True(UntilMyRoll(60f));
-            GameRun.Do("call UIRollTheDice.OnPress true");
-            GameRun.RunUntil(() => false, 0.3f);
-            GameRun.Do("call UIRollTheDice.OnPress false");
-            Assert.True(GameRun.RunUntil(() => Me.State == Player.eState.EndRoll, 20f));
-            GameRun.Do("click UIPlayerInfo1/lUIPawn0/btnPawn");
-            GameRun.RunUntil(() => false, 0.5f);
-            string target = Regex.Matches(global::Player.Commands.Show(), @"\[node\] (Node\d+): number_").Cast<Match>().Last().Groups[1].Value;
-            GameRun.Do("click " + target);
-            Assert.True(GameRun.RunUntil(() => Me.ListPawn.Any(p => p.IsOnBoard() && p.GetCurNode().name == target), 20f));
+            Assert.True(MatchTests.UntilMyRoll(60f));
+            string target = MatchTests.PlayMyRoll();
+            Assert.NotNull(target);
+            Assert.True(GameRun.RunUntil(() => MatchTests.Me.ListPawn.Any(p => p.IsOnBoard() && p.GetCurNode().name == target), 20f));
             int uid = MonoSingleton<GameMgr>.Instance.MyInfo.UID;
 
             // The app starts again on the same device; another account presses replay in the lobby.
-            ToLobby("replay-bob", data);
+            MatchTests.ToLobby("replay-bob", data);
             servers.Stop();
             GameRun.Do("call UILobby.OnBtnReplay");
             Assert.True(GameRun.RunUntil(() => GameRun.Scene == "Play" && UnityEngine.Object.FindObjectOfType<PlayScene>() != null, 30f));
             Assert.True(MonoSingleton<AppMgr>.Instance.ReplayMode);
             Assert.Equal(uid, MonoSingleton<GameMgr>.Instance.MyInfo.UID);
-            Assert.True(GameRun.RunUntil(() => Me != null && Me.ListPawn.Any(p => p.IsOnBoard() && p.GetCurNode().name == target), 60f));
+            Assert.True(GameRun.RunUntil(() => MatchTests.Me != null && MatchTests.Me.ListPawn.Any(p => p.IsOnBoard() && p.GetCurNode().name == target), 60f));
         }
 
         [Fact]
@@ -68,39 +59,6 @@ namespace DiceClient.Tests
             Assert.Equal("Lock", user.eventID);
             Assert.Null(user.data);
             Assert.Equal(ms.Length, ms.Position);
-        }
-
-        private static Player Me
-        {
-            get { return MonoSingleton<BasePlayScene>.Instance.GetPlayerBySlot(MonoSingleton<GameMgr>.Instance.MySlot); }
-        }
-
-        private static void ToLobby(string id, string data = null)
-        {
-            Assert.True(GameRun.LogIn(id, data));
-            GameRun.Do("call LobbyScene.OnClickNextTutorialBtn");
-            Assert.True(GameRun.RunUntil(() => UnityEngine.Object.FindObjectOfType<UIInsertNickname>() != null, 5f));
-            GameRun.RunUntil(() => false, 2f);
-            GameRun.Do("call UIInsertNickname.OnRegister");
-            Assert.True(GameRun.RunUntil(() => !MonoSingleton<GameMgr>.Instance.IsTutorial(), 10f));
-        }
-
-        /// <summary>Runs until the dice button is up for this seat, picking the first ordering card.</summary>
-        private static bool UntilMyRoll(float seconds)
-        {
-            return GameRun.RunUntil(() =>
-            {
-                UIPlay ui = UnityEngine.Object.FindObjectOfType<UIPlay>();
-                if (ui == null || Me == null)
-                {
-                    return false;
-                }
-                if (ui.IsActiveOrderingCards())
-                {
-                    GameRun.Do("call UIOrderingCards.OnBtnSelectCard1");
-                }
-                return Me.IsMyTurn && ui.IsActiveUIRollTheDice() && Me.State == Player.eState.None;
-            }, seconds);
         }
     }
 }
