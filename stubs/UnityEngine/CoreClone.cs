@@ -346,10 +346,10 @@ namespace UnityEngine
                 && et != typeof(Object) && et.Assembly == typeof(Object).Assembly);
         }
 
-        private static int PartCountOf(FieldInfo f, Type et)
+        private static int PartCountOf(string key, Type et)
         {
             int count;
-            if (GameObject.PlaceholderPartCounts.TryGetValue(f.DeclaringType.Name + "." + f.Name, out count))
+            if (GameObject.PlaceholderPartCounts.TryGetValue(key, out count))
             {
                 return count;
             }
@@ -372,10 +372,10 @@ namespace UnityEngine
 
         // The object a component field's part is made on: a child of the component's object, or
         // of its parent for a part the prefab keeps beside it.
-        private static GameObject PartHolder(Component c, FieldInfo f)
+        private static GameObject PartHolder(Component c, FieldInfo f, string key)
         {
             Transform parent = c.m_GameObject.m_Transform.parent;
-            if (parent != null && GameObject.PlaceholderSideParts.Contains(f.DeclaringType.Name + "." + f.Name))
+            if (parent != null && GameObject.PlaceholderSideParts.Contains(key))
             {
                 return ChildFor(parent.gameObject, c.m_GameObject.name + "." + f.Name);
             }
@@ -410,13 +410,15 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in SerializedFields(type))
                 {
-                    if (f.IsDefined(typeof(HideInInspector), true) || GameObject.PlaceholderEmptyFields.Contains(f.DeclaringType.Name + "." + f.Name))
+                    // The host's facts about a field name it as "Script.field".
+                    string key = f.DeclaringType.Name + "." + f.Name;
+                    if (f.IsDefined(typeof(HideInInspector), true) || GameObject.PlaceholderEmptyFields.Contains(key))
                     {
                         continue;
                     }
                     Type ft = f.FieldType;
                     object value = f.GetValue(c);
-                    bool hidden = GameObject.PlaceholderHiddenParts.Contains(f.DeclaringType.Name + "." + f.Name);
+                    bool hidden = GameObject.PlaceholderHiddenParts.Contains(key);
                     if (ft == typeof(GameObject))
                     {
                         if (!Object.IsAlive(value as Object))
@@ -433,7 +435,7 @@ namespace UnityEngine
                         {
                             continue;
                         }
-                        GameObject child = PartHolder(c, f);
+                        GameObject child = PartHolder(c, f, key);
                         Hide(child, hidden);
                         Component part = ft == typeof(Transform) ? child.m_Transform : child.GetComponent(ft);
                         if (part != null)
@@ -457,7 +459,7 @@ namespace UnityEngine
                         else if (ft.IsArray)
                         {
                             Type et = ft.GetElementType();
-                            Array array = Array.CreateInstance(et, PartCountOf(f, et));
+                            Array array = Array.CreateInstance(et, PartCountOf(key, et));
                             for (int i = 0; IsPart(et) && i < array.Length; i++)
                             {
                                 array.SetValue(PartFor(c.m_GameObject, f.Name + i, et), i);
@@ -468,7 +470,8 @@ namespace UnityEngine
                         {
                             System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(ft);
                             Type et = ListElement(ft);
-                            for (int i = 0; i < PartCountOf(f, et); i++)
+                            int count = PartCountOf(key, et);
+                            for (int i = 0; i < count; i++)
                             {
                                 list.Add(IsPart(et) ? PartFor(c.m_GameObject, f.Name + i, et) : Activator.CreateInstance(et));
                             }
