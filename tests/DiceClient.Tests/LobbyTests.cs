@@ -296,6 +296,22 @@ namespace DiceClient.Tests
         }
 
         [Fact]
+        public void TheArenaScreenListsItsArenasCardsAndClosesBackToTheLobby()
+        {
+            Assert.True(GameRun.LogIn("arena-gus"));
+            Play("call UILobby.OnBtnArena");
+            string screen = Screen;
+            Assert.Contains("lbArena: [b]Arena 1[/b]", screen);
+            Assert.Contains("lbCardName: [b]Tango[/b]", screen);
+            Assert.Contains("lbCardName: [b]Stone Dice[/b]", screen);
+
+            Play("call UIArenaInfo.OnBtnClose", "call UILobby.OnBtnPost");
+            screen = Screen;
+            Assert.DoesNotContain("[dialog] UIArenaInfo", screen);
+            Assert.Contains("[dialog] UIPostMgr", screen);
+        }
+
+        [Fact]
         public void TheRankingTakesTwoPagesAndARowShowsThatPlayer()
         {
             Assert.True(GameRun.LogIn("rank-alice"));
