@@ -305,7 +305,7 @@ namespace DiceServer
             // deletes expired mail at login).
             a.AddMail("Welcome", "Welcome to the board! Here is a little something to start.", 30 * 86400,
                 Item(eMailItemKind.Gold, 13, 500), Item(eMailItemKind.Free_Dia, 11, 20));
-            List<MaterialTable.Base.Param> pieces = t.Material.Bases.FindAll(x => x.Drop && x.Channel == 1 && t.PieceKind(x.Index) != GoodsType.Foothold);
+            List<MaterialTable.Base.Param> pieces = t.Material.Bases.FindAll(x => x.Drop && x.Channel == 1);
             if (pieces.Count > 0)
             {
                 a.AddMail("Card pieces", "Some card pieces for your collection.", 14 * 86400,
@@ -414,8 +414,8 @@ namespace DiceServer
 
         /// <summary>
         /// What a box holds: gold between its bounds and its cards as pieces of the arena's
-        /// droppable materials (rare, epic and legend counts from grades 2, 3 and 4). Only
-        /// character and dice pieces: the client's box-open screen shows no other card.
+        /// droppable materials (rare, epic and legend counts from grades 2, 3 and 4): the Material
+        /// table drops only character and dice pieces, the cards the client's screens show.
         /// </summary>
         public List<UserInfo.sInvenInfo> RollBox(int boxId)
         {
@@ -431,8 +431,7 @@ namespace DiceServer
             {
                 items.Add(new UserInfo.sInvenInfo((int)GoodsType.Gold, gold));
             }
-            List<MaterialTable.Base.Param> pool = Tables.Material.Bases.FindAll(x => x.Drop && x.Channel <= Math.Max(1, box.Channel)
-                && (Tables.PieceKind(x.Index) == GoodsType.Character || Tables.PieceKind(x.Index) == GoodsType.Dice));
+            List<MaterialTable.Base.Param> pool = Tables.Material.Bases.FindAll(x => x.Drop && x.Channel <= Math.Max(1, box.Channel));
             if (pool.Count == 0)
             {
                 pool = Tables.Material.Bases;

@@ -118,17 +118,6 @@ namespace DiceServer
             return channel;
         }
 
-        /// <summary>
-        /// What a piece id makes: Character, Dice, Foothold, or None.
-        /// </summary>
-        public GoodsType PieceKind(int id)
-        {
-            if (Character.Bases.Exists(x => x.CharacterPiece == id)) return GoodsType.Character;
-            if (Dice.Bases.Exists(x => x.DicePiece == id)) return GoodsType.Dice;
-            if (Stand.Bases.Exists(x => x.StandPiece == id)) return GoodsType.Foothold;
-            return GoodsType.None;
-        }
-
         public int Grade(int materialId)
         {
             MaterialTable.Base.Param m = Material.FindBase(materialId);
