@@ -269,10 +269,6 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Engine stand-in: a blank placeholder template named after a missing prefab (see the
-        /// top of this file). It is in no scene; Instantiate makes live copies of it.
-        /// </summary>
-        /// <summary>
         /// What the host knows of its prefabs where the scripts rely on it, by "Script.field":
         /// the part counts of some arrays (others follow the rule at the top of this file), and
         /// the parts the prefab keeps hidden until the game shows them (others start active).
@@ -298,6 +294,10 @@ namespace UnityEngine
         /// </summary>
         public static readonly Dictionary<string, int> PlaceholderLayers = new Dictionary<string, int>();
 
+        /// <summary>
+        /// Engine stand-in: a blank placeholder template named after a missing prefab (see the
+        /// top of this file). It is in no scene; Instantiate makes live copies of it.
+        /// </summary>
         public static GameObject Placeholder(string name)
         {
             GameObject go = new GameObject(name, true, null);
