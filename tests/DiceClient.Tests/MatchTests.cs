@@ -10,12 +10,14 @@ namespace DiceClient.Tests
     {
         // The stand-in servers, started as the Player starts them; a quick match is made at once
         // and its dice follow a fixed seed.
-        private readonly DiceServer.Servers servers = DiceServer.Servers.Start();
+        private readonly DiceServer.Servers servers = StartServers();
 
-        public MatchTests()
+        internal static DiceServer.Servers StartServers()
         {
+            DiceServer.Servers servers = DiceServer.Servers.Start();
             servers.Battle.MatchDelayMs = 200;
             servers.Battle.Seed = 7;
+            return servers;
         }
 
         public void Dispose()

@@ -8,13 +8,8 @@ namespace DiceClient.Tests
     [Collection("Engine")]
     public class ReplayTests : System.IDisposable
     {
-        private readonly DiceServer.Servers servers = DiceServer.Servers.Start();
-
-        public ReplayTests()
-        {
-            servers.Battle.MatchDelayMs = 200;
-            servers.Battle.Seed = 7;
-        }
+        // The match tests' servers: the match is made at once and its dice follow their seed.
+        private readonly DiceServer.Servers servers = MatchTests.StartServers();
 
         public void Dispose()
         {
