@@ -173,9 +173,10 @@ namespace DiceClient
                 if (ev == null) continue;
 
                 // 루프 애니메이션이 아니고, 마지막 애니 스킬 타이밍일 때
-                if ((currentAniState.wrapMode != WrapMode.Loop)
+                if (!ev.startEvent && (currentAniState.wrapMode != WrapMode.Loop)
                     && (ev.frame >= ev.aniEndFrame - 0.5f && IsEndSkillTime()))
                 {
+                    ev.startEvent = true;
                     PlayEventParticles(ev.effects, ev.effInitialPos, true);
                     PlaySound(ev.soundEffs);
                     PlayBehaviour(ev.behaviour);
