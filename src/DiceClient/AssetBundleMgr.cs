@@ -529,6 +529,7 @@ namespace DiceClient
                 if (dicAssetBundle.TryGetValue(item.mInfo.bundlename, out ab))
                 {
                     ab.mInfo = item.mInfo;
+                    ab.mInternal = false;
                 }
                 else
                 {
