@@ -124,9 +124,9 @@ namespace DiceClient
 				x *= magnitude * damper;
 				y *= magnitude * damper;
 
-				// Offsets accumulate frame over frame, so the camera drifts along the noise path.
-				// The saved start position is put back at the end.
-				Camera.main.transform.position += new Vector3(x, y, 0);
+				// Each frame's offset is applied to the saved start position, and that position is
+				// put back at the end.
+				Camera.main.transform.position = originalCamPos + new Vector3(x, y, 0);
 
 				yield return null;
 			}
