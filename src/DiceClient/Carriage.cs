@@ -157,11 +157,11 @@ namespace DiceClient
 			while (playerIter.MoveNext())
 				setPlayer.Add(playerIter.Current);
 
-			// Merged buffs keep the largest remaining defence and avoidance counts. Stealth takes
-			// the last stealthy pawn seen, not the maximum.
-			int remainDefenceTurn = 0;
-			int remainAvoidanceTurn = 0; // 방어회피
-			int remainStealthTurn = 0;
+			// Merged buffs keep the largest remaining defence, avoidance and stealth counts,
+			// including the leader's own.
+			int remainDefenceTurn = MainPawn.RemainDefenceACSTurn;
+			int remainAvoidanceTurn = MainPawn.DefenceAttackCount; // 방어회피
+			int remainStealthTurn = MainPawn.Stealth ? MainPawn.RemainStealthTurn : 0;
 
 			var pawnIter = carriage.GetPawnIterator();
 			while (pawnIter.MoveNext())
@@ -175,7 +175,7 @@ namespace DiceClient
 				if (pawnIter.Current.DefenceAttackCount > 0 && pawnIter.Current.DefenceAttackCount > remainAvoidanceTurn)
 					remainAvoidanceTurn = pawnIter.Current.DefenceAttackCount;
 
-				if (pawnIter.Current.Stealth && pawnIter.Current.RemainStealthTurn > 0)
+				if (pawnIter.Current.Stealth && pawnIter.Current.RemainStealthTurn > 0 && pawnIter.Current.RemainStealthTurn > remainStealthTurn)
 					remainStealthTurn = pawnIter.Current.RemainStealthTurn;
 			}
 
@@ -185,7 +185,9 @@ namespace DiceClient
 			if (remainAvoidanceTurn > 0)
 				MainPawn.SetDefenceAttack(remainAvoidanceTurn);
 
-			if (remainStealthTurn > 0)
+			// SetStealth divides a server count by the player count, so the leader's own stealth
+			// is not set again.
+			if (remainStealthTurn > 0 && !(MainPawn.Stealth && remainStealthTurn == MainPawn.RemainStealthTurn))
 				MainPawn.SetStealth(remainStealthTurn);
 
 			// Re-promotes the leader after incoming pawns were marked child, and resets the
