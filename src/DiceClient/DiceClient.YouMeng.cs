@@ -143,9 +143,9 @@ namespace DiceClient
 
                 case ShopMgr.EGOODS_BUY_TYPE.GOLD:
                     ShopTable.GoldList.Param cGoodInfo = MonoSingleton<GameMgr>.Instance.GameTableData.ShopData.GoldLists.Find((x) => { return x.Index == index; });
-                    // Gold reports the pack's Gold count as the amount, not the amount argument; a
-                    // pack with Gold 500 reports 500 at its Price.
-                    GA.Buy(index.ToString(), cGoodInfo.Gold, cGoodInfo.Price);
+                    // Gold reports the amount argument as the number of packs, each at the pack's
+                    // Price.
+                    GA.Buy(index.ToString(), amount, cGoodInfo.Price);
                     break;
 
                 default:
