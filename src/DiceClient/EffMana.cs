@@ -97,6 +97,7 @@ namespace DiceClient
         public void Play(int count, float duration)
         {
             listMoney = pool.GetObject("Mana", count);
+            systemManaCount = count;
             totalCount = count;
             this.duration = duration;
 
@@ -110,6 +111,7 @@ namespace DiceClient
         public void Play(int count, float duration, Vector3 goal)
         {
             listMoney = pool.GetObject("Mana", count);
+            systemManaCount = count;
             totalCount = count;
             this.goal = goal;
             this.duration = duration;
@@ -122,6 +124,7 @@ namespace DiceClient
         public void Play(int count, float duration, Vector3 pos, Vector3 goal)
         {
             listMoney = pool.GetObject("Mana", count);
+            systemManaCount = count;
             totalCount = count;
             this.pos = pos;
             this.goal = goal;
@@ -162,6 +165,7 @@ namespace DiceClient
                 Pawn mainPawn = listPawnsOnNode[i];
                 if (mainPawn == null)
                 {
+                    listMoneyPos.Add(pos);
                     continue;
                 }
 
