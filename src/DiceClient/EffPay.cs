@@ -168,7 +168,10 @@ namespace DiceClient
 
         private IEnumerator Emit(float delay)
         {
-            Show(index++);
+            if (index < listMoney.Count)
+            {
+                Show(index++);
+            }
 
             while (index < listMoney.Count)
             {
