@@ -30,8 +30,8 @@ namespace DiceClient
             int channel = 0;
             if (MonoSingleton<AppMgr>.Instance.GetPublisherType() == ePublisher.QUICKSDK)
                 channel = (int)quicksdk.QuickSDK.getInstance().channelType();
-			
-			channel = 12000;
+			else
+				channel = 12000;
 
 			MonoSingleton<ServerProxyMgr>.Instance.ConnectServer(
 				ServerProxyMgr.eType.Login, 
