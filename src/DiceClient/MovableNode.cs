@@ -17,6 +17,7 @@ namespace DiceClient
         GameObject sprAttack;                   // 공격
         GameObject sprCombine;                  // 합체
         GameObject currentSpr;
+        Coroutine msgRoutine;                   // 아이콘 표시 코루틴
         HUDLabel hlIndex = null;                // label
         Navigator navi;                         // 경로 화살표
         Color naviColor;                        // 경로 색상
@@ -117,7 +118,11 @@ namespace DiceClient
             Path.AddRange(listPath);
 
             // The icon coroutine runs on the owner because this class is not a MonoBehaviour.
-            Owner.StartCoroutine(ShowMsg(msgType));
+            if (msgRoutine != null)
+            {
+                Owner.StopCoroutine(msgRoutine);
+            }
+            msgRoutine = Owner.StartCoroutine(ShowMsg(msgType));
             this.DiceValue = diceValue;
 
             // Pawns are appended, not replaced; Reset clears the list between uses.
@@ -161,6 +166,12 @@ namespace DiceClient
 
         public void Hide()
         {
+            if (msgRoutine != null)
+            {
+                Owner.StopCoroutine(msgRoutine);
+                msgRoutine = null;
+            }
+
             InactiveIcons();
 
             for (int i = 0; i < Path.Count; i++)
