@@ -58,6 +58,8 @@ namespace DiceClient
 				// Arrows per leg is the distance rounded to the nearest whole number, so 3.4 gives
 				// 3 and 3.6 gives 4.
 				int count = (int)(distance + 0.5f);
+				if (count <= 0)
+					continue;
 
 				for (int c = 0; c < count; c++)
 					listShowNavi.Add(pool.GetObject("NaviArrow", false));
