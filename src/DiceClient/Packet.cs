@@ -307,11 +307,11 @@ namespace DiceClient
         /// </summary>
         public void Push(Packet other)
         {
-            if (other != null)
+            if (other != null && other.Size > HEADER_SIZE)
             {
                 // Skips the other packet's header so only its body is appended. A null packet
                 // appends nothing.
-                byte[] copyOtherData = new byte[other.Data.Length - HEADER_SIZE];
+                byte[] copyOtherData = new byte[other.Size - HEADER_SIZE];
                 Array.Copy(other.Data, HEADER_SIZE, copyOtherData, 0, copyOtherData.Length);
                 Push(copyOtherData, copyOtherData.Length);
             }
