@@ -459,11 +459,16 @@ namespace DiceClient
 
         /// <summary>
         /// Full reset for a replayed or restarted round. StopAllCoroutines also stops the auto
-        /// coroutines, but their handles are not nulled here.
+        /// coroutines, and their handles are cleared so they can start again.
         /// </summary>
         private void Init()
         {
             StopAllCoroutines();
+            crSelectInstallNode = null;
+            crSelectPawn = null;
+            crAutoRoll = null;
+            crSelectPlayer = null;
+            crSelectWaitingPawn = null;
 
             State = eState.None;
             selectPawnState = eSelectPawnState.None;
@@ -626,7 +631,7 @@ namespace DiceClient
                         {
                             if (succeededAttackPawn.IsNoMovement(nonActive: false) == true)
                             {
-                                MonoSingleton<ServerProxyMgr>.Instance.GameServerProxy.ReqMovePawn(CurrentPawn.Index, 0, CurrentPawn.GetCurNodeId());
+                                MonoSingleton<ServerProxyMgr>.Instance.GameServerProxy.ReqMovePawn(succeededAttackPawn.Index, 0, succeededAttackPawn.GetCurNodeId());
                             }
                             else
                             {
@@ -1020,10 +1025,11 @@ namespace DiceClient
                     }
                     return;
                 }
-                else
+                else if (CurrentPawn != null)
                 {
                     // No node could be chosen, so a zero-step move to the current node is
                     // requested to end the move.
+                    SetState(eState.None);
                     MonoSingleton<ServerProxyMgr>.Instance.GameServerProxy.ReqMovePawn(CurrentPawn.Index, 0, CurrentPawn.GetCurNodeId());
                 }
             }
@@ -1440,14 +1446,17 @@ namespace DiceClient
         }
 
         /// <summary>
-        /// Unlike its neighbours this loop does not skip indices past listPawn.Count. It assumes
-        /// MAX_PAWN_COUNT pawns are loaded.
+        /// Like its neighbours this loop skips indices past listPawn.Count, so a short list still
+        /// works.
         /// </summary>
         public int GetCompletePawnCount()
         {
             int completePawnCount = 0;
             for (int i = 0; i < Constants.MAX_PAWN_COUNT; i++)
             {
+                if (i >= listPawn.Count)
+                    continue;
+
                 if (listPawn[i].State == Pawn.eState.Complete)
                 {
                     completePawnCount++;
@@ -3224,14 +3233,19 @@ namespace DiceClient
         }
 
         /// <summary>
-        /// Sends the held chance card with no target. This is used when a choice has no valid
-        /// candidates, so the server can still resolve the card.
+        /// Sends the pending item card, or else the held chance card, with no target. This is used
+        /// when a choice has no valid candidates, so the server can still resolve the card.
         /// </summary>
         public void ReqNoAction()
         {
             MonoSingleton<BasePlayScene>.Instance.ActiveBgDark(false);
             SetState(eState.None);
             MonoSingleton<Board>.Instance.HideAllNode();
+            if (m_useItemCardId != -1)
+            {
+                MonoSingleton<ServerProxyMgr>.Instance.GameServerProxy.ReqUseItemCard(m_useItemCardId);
+                return;
+            }
             MonoSingleton<ServerProxyMgr>.Instance.GameServerProxy.ReqUseChanceCard(false, chanceCardData.ID, (sbyte)Slot, -1, -1, -1);
         }
 
@@ -4504,6 +4518,7 @@ namespace DiceClient
 
             if (findMovableNode == false)
             {
+                MonoSingleton<ServerProxyMgr>.Instance.GameServerUnlock();
                 yield break;
             }
 
