@@ -51,9 +51,9 @@ namespace DiceClient
             Config.eResLoadType resType = MonoSingleton<AppMgr>.Instance.GetResLoadType();
             if (resType == Config.eResLoadType.Folder)
             {
-                // In Resource mode nothing comes from bundles, so callers get null and must handle
-                // it.
-                return null;
+                // In Resource mode nothing comes from bundles, so the asset is loaded from
+                // Resources through the cache.
+                return LoadResourceFromCache(path);
             }
             else if (resType == Config.eResLoadType.AssetBundle_Local || resType == Config.eResLoadType.AssetBundle_Server)
             {
