@@ -114,6 +114,7 @@ namespace DiceClient
                         // 로그인 프록시 서버 강제 끊어버리기, 불필요한 패킷이 돌수 있으므로
                         DisconnectServer(eType.Login);
 
+                        DisconnectServer(eType.Lobby);
                         this.LobbyServerProxy = new LobbyServerProxy();
                         this.LobbyServerProxy.Connect(MonoSingleton<AppMgr>.Instance.GetLobbyServerAddr(), MonoSingleton<AppMgr>.Instance.GetPort(type));
                     }
@@ -123,6 +124,7 @@ namespace DiceClient
                         // 로그인 프록시 서버 강제 끊어버리기, 불필요한 패킷이 돌수 있으므로
                         DisconnectServer(eType.Login);
 
+                        DisconnectServer(eType.Game);
                         this.GameServerProxy = new GameServerProxy();
                         this.GameServerProxy.Connect(MonoSingleton<AppMgr>.Instance.GetPlayServerAddr(), MonoSingleton<AppMgr>.Instance.GetPort(type));
                     }
