@@ -150,7 +150,7 @@ namespace DiceClient
 			// Dice
 			case GoodsType.Dice:
 				DiceTable.Base.Param diceData = MonoSingleton<GameMgr>.Instance.GameTableData.GetDiceByPiece( mat.Index );
-				cardInfo = new UICardItemData( diceData, GoodsType.Character, UICardItemData.eState.OnlyShow );
+				cardInfo = new UICardItemData( diceData, GoodsType.Dice, UICardItemData.eState.OnlyShow );
 				break;
 			}
 
