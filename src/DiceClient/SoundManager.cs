@@ -107,6 +107,7 @@ namespace DiceClient
         {
             if (player != null)
                 player.Release();
+            player = null;
 
             if (fxPlayers != null)
             {
