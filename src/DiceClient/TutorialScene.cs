@@ -1566,7 +1566,7 @@ namespace DiceClient
 
             this.listPlayer[1].SetPawnPosition(0, 18);
             this.listPlayer[1].GetPawn(0).GetPositionData().PrevNode = this.listPlayer[1].GetPawn(0).GetCurNode();
-            this.SetCarriage(10, 1, 0, 5, 5);
+            this.SetCarriage(10, 1, 0, 5, 18);
             this.CreateCarriage(this.onGAMoveDiceStart, true);
 
             yield return StartCoroutine(this.WaitForComment_2());

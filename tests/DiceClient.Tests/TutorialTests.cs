@@ -60,7 +60,11 @@ namespace DiceClient.Tests
             NextChapter(GameMgr.eMainTutorial.ItemAttackPlayTutorial_End, 1000);
 
             // Use skill: Frost swaps places with the coach's pawn, an item card refills the mana,
-            // Ember shoots it.
+            // Ember shoots it. The coach's carriage stands where its pawn does, the node an attack
+            // on it aims at.
+            Assert.True(GameRun.RunUntil(() => Me.IsMyTurn && Me.LockSelect, 30f));
+            Carriage coach = MonoSingleton<BasePlayScene>.Instance.GetCarriage(10);
+            Assert.Equal(coach.MainPawn.GetCurNodeId(), coach.NodeId);
             UseSkill(8);
             UseItemCard();
             UseSkill(5);
