@@ -130,8 +130,7 @@ namespace DiceClient{
                 case GoodsType.Character:
                 {
                     CharacterTable.Base.Param param = MonoSingleton<GameMgr>.Instance.GameTableData.GetCharacterByPiece(materials[i].Index);
-                    // Character pieces are created with GoodsType.Dice too.
-                    itemData = new UICardItemData(param, GoodsType.Dice, eState, new UICardItemData.CallBackOnClick(OnBtnClickCard));
+                    itemData = new UICardItemData(param, GoodsType.Character, eState, new UICardItemData.CallBackOnClick(OnBtnClickCard));
                 }
                 break;
                 case GoodsType.Dice:
