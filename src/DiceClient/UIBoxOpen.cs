@@ -103,11 +103,15 @@ namespace DiceClient {
 				lGOGradeEffect[2] = goEffect.transform.FindChild("Rare").gameObject;
 				lGOGradeEffect[3] = goEffect.transform.FindChild("Legend").gameObject;
 			}
-			if (lUICard == null) {
-				// Ten card views are pooled, and both the reveal and the result grid index them by
-				// card position. The result grid stops at ten, so cards past the tenth are not
-				// shown there.
-				lUICard = new UICardItem[10];
+			if (lUICard == null || lUICard.Length < lCard.Count) {
+				// At least ten card views are pooled, and both the reveal and the result grid index
+				// them by card position. The pool is rebuilt larger when a box yields more cards.
+				if (lUICard != null) {
+					for (int i = 0; i < lUICard.Length; ++i) {
+						Destroy(lUICard[i].gameObject);
+					}
+				}
+				lUICard = new UICardItem[Mathf.Max(10, lCard.Count)];
 				for (int i = 0; i < lUICard.Length; ++i) {
 					GameObject go = MonoSingleton<ResourceMgr>.Instance.Instantiate("Prefab/UI/Scene/Lobby/UIItems/UICardItem.prefab", false);
 					lUICard[i] = go.GetComponent<UICardItem>();
