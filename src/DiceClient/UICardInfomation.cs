@@ -106,7 +106,7 @@ namespace DiceClient
             }
             else
             {
-                isOverUI = UICamera.Raycast(Input.GetTouch(0).position);
+                isOverUI = Input.touchCount > 0 && UICamera.Raycast(Input.GetTouch(0).position);
             }
 
             if (isOverUI)
@@ -678,9 +678,9 @@ namespace DiceClient
 
             }
 
-            // The level background is turned back on after the type branch, even for unowned
-            // cards. SetUIInfomationOnly hides it again when level-up is turned off.
-            spLevelBG.gameObject.SetActive(true);
+            // The level background is turned back on after the type branch, except for cards in
+            // the NotFound state. SetUIInfomationOnly hides it again when level-up is turned off.
+            spLevelBG.gameObject.SetActive(itemData.state != UICardItemData.eState.NotFound);
 
             switch (itemData.state)
             {
@@ -1159,10 +1159,6 @@ namespace DiceClient
                 Helper.SetStatus_GoldGetIncrease(index, status, lUIStatus[index]);
                 index++;
             }
-            if (status.ManaChargeIncrease > 0)
-            {
-                lUIStatus[index++].SetStaturs(index - 1, NJGLocalization.Get(statusTooltipFontName + "manachargeincrease"), status.ManaChargeIncrease, maxDiceValue, status_up.ManaChargeIncrease);
-            }
 
 
             for (int i = index; i < lUIStatus.Length; i++)
@@ -1261,9 +1257,9 @@ namespace DiceClient
             {
                 pawn.Active(true);
                 pawn.PlayLobbySelectAnim();
-            }
 
-            MonoSingleton<EffectMgr>.Instance.Play("FX_Card_Level_UP_Circle", pawn.transform.position + Vector3.up * 0.7f, false, false);
+                MonoSingleton<EffectMgr>.Instance.Play("FX_Card_Level_UP_Circle", pawn.transform.position + Vector3.up * 0.7f, false, false);
+            }
 
             playSound = MonoSingleton<SoundManager>.Instance.PlayOnce("ui_cardlevelup");
         }
