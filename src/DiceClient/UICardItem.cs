@@ -522,6 +522,7 @@ namespace DiceClient
                 NGUITools.SetActive(spSelectBG.gameObject, true);
                 if (itemData.SelectType == UICardItemData.eSelectType.Team)
                 {
+                    NGUITools.SetActive(btnBuy.gameObject, true);
                     btnBuy.transform.localPosition = transFirstBtnPos.transform.localPosition;
                     goScale.transform.localScale = Vector3.one * mScale * mSelectScale;
                     Vector3 localPos = goOffset.transform.localPosition;
