@@ -30,8 +30,11 @@ namespace DiceClient
 
             for (int i = 0; i < uiChanceCards.Length; ++i)
             {
-                // Unlike UIChanceCard, this dereferences disable without a null check.
-                uiChanceCards[i].disable.SetActive(false);
+                // As in UIChanceCard, disable is optional and may be null.
+                if (uiChanceCards[i].disable != null)
+                {
+                    uiChanceCards[i].disable.SetActive(false);
+                }
             }
 
             for (int i = 0; i < chanceCardDatas.Length; ++i)
