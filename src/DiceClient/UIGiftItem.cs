@@ -73,13 +73,13 @@ namespace DiceClient
                         this.lbCount.text = Helper.Bold("+" + this.mailItem.itemCnt);
                     }
                     break;
-                // Money hides every icon but does not reset spCardIconBG, so that background keeps
-                // whatever state the last binding left on it.
+                // Money shows only its own icon and hides every other icon, including spCardIconBG.
                 case eMailItemType.Money:
                     {
                         NGUITools.SetActive(this.spBoxIcon.gameObject, false);
-                        NGUITools.SetActive(this.spMoneyIcon.gameObject, false);
+                        NGUITools.SetActive(this.spMoneyIcon.gameObject, true);
                         NGUITools.SetActive(this.spCardIcon.gameObject, false);
+                        NGUITools.SetActive(this.spCardIconBG.gameObject, false);
                         NGUITools.SetActive(this.spGoldDiaIcon.gameObject, false);
 
                         this.lbCount.text = Helper.Bold("+" + this.mailItem.itemCnt);

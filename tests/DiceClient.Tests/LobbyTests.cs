@@ -293,6 +293,13 @@ namespace DiceClient.Tests
             servers.World.SendMail(a.UID, "Event gift", "A gift from the weekend event.", new sMailItem { itemType = 13, itemID = 13, itemCnt = 300 });
             Assert.True(GameRun.RunUntil(() => Screen.Contains("lbTitle: [b]Event gift[/b]"), 5f));
             Assert.NotNull(Me.listMailInfo.Find(x => x.sendTitle == "Event gift"));
+
+            // A money gift shows the money icon, and no card background from an earlier gift.
+            servers.World.SendMail(a.UID, "Arena coins", "Coins for the arena.", new sMailItem { itemType = 14, itemCnt = 50 });
+            Assert.True(GameRun.RunUntil(() => Screen.Contains("lbTitle: [b]Arena coins[/b]"), 5f));
+            UIGiftItem coins = Array.Find(UnityEngine.Object.FindObjectsOfType<UIPostItem>(), x => x.MailInfo.sendTitle == "Arena coins").lGiftItem[0];
+            Assert.True(coins.spMoneyIcon.gameObject.activeSelf);
+            Assert.False(coins.spCardIconBG.gameObject.activeSelf);
         }
 
         [Fact]
