@@ -259,11 +259,11 @@ namespace DiceClient{
 		
 		public void OnUserNameRecommand(string[] userNames)
 		{
-			// An empty list opens the free-text popup, but OnRefresh still runs and requests
-			// again.
+			// An empty list opens the free-text popup and requests nothing more.
 			if(userNames.Length == 0)
 			{
 				OnBtnInsertName(NJGLocalization.Get("ui_nickname_templatename_full"));
+				return;
 			}
 			
 			lRecommendStr.AddRange(userNames);
