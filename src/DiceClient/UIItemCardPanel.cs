@@ -75,6 +75,7 @@ namespace DiceClient
         {
             m_player = player;
             m_showItemCardType = eShowItemCardType.Add;
+            StopAllCoroutines();
             m_btnOk.gameObject.SetActive(true);
             Show(true);
             InitItemCardsPos();
@@ -202,6 +203,7 @@ namespace DiceClient
             // which slot to clear.
             m_player.SetDiscardItemCardSlot(itemCardSlot);
             m_uiItemCard[0].Set(player, this, itemCardId, showItemCardType);
+            m_uiItemCard[0].gameObject.SetActive(true);
             m_uiItemCard[1].gameObject.SetActive(false);
             m_grid.Reposition();
             m_btnOk.normalSprite = m_btnBgName[1];
