@@ -91,13 +91,14 @@ namespace DiceClient
 
 		void GetReward(UILevelUpEventItemData data)
 		{
+			curSelectData = data;
 		}
 
 		public void ResponseLevelUpReward(object obj)
 		{
 			List<RewardData> rewardList = obj as List<RewardData>;
 
-			// curSelectData is never set in this class and OnDisable resets it to null, so the
+			// curSelectData is set when a reward item is clicked and OnDisable resets it to null, so the
 			// popup title depends on it being assigned before this response arrives.
 			MonoSingleton<UIMgr>.Instance.ShowRewardPopup(string.Format(NJGLocalization.Get("ui_popup_levelupevent_reward"), curSelectData.data.Level), rewardList);
 		}
