@@ -61,8 +61,8 @@ namespace DiceClient
 					// Gold uses the "n0" format for digit grouping; the other amounts are shown
 					// unformatted.
 					lLbItem[iCount].text = data.RewardGold.ToString("n0");
-					// Slots are packed, so a zero reward leaves no gap. Slots past iCount keep
-					// whatever a previous UpdateData wrote there.
+					// Slots are packed, so a zero reward leaves no gap. Slots past iCount are
+					// hidden once all rewards are placed.
 					iCount++;
 				}
 			}
@@ -117,6 +117,11 @@ namespace DiceClient
 				}
 			}
 						
+			for (int i = 0; i < lIconItem.Length; i++)
+				lIconItem[i].enabled = i < iCount;
+			for (int i = 0; i < lLbItem.Length; i++)
+				lLbItem[i].enabled = i < iCount;
+
 			switch(itemData.state)
 			{
 				case UILevelUpEventItemData.State.InComplete:
