@@ -807,7 +807,8 @@ public class UILobby : UIDialog
 
 		if ( newAchieveAlramNum > 0 )
 		{
-			NGUITools.SetActive(gdAchieve.gameObject, false);
+			NGUITools.SetActive(gdAchieve.gameObject, true);
+			gdAchieve.Set(newAchieveAlramNum);
 		}
 		else
 		{
