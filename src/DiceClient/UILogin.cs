@@ -270,7 +270,7 @@ namespace DiceClient
 
 			MonoSingleton<SDKStableLogic>.Instance.GetYouMengSDK().Init((EChannel)mChannelID);
 			MonoSingleton<GameMgr>.Instance.CacheUserInfo( userInfo );
-            Request_Login_QuickSDK(mChannelUID, mUserInfo.token, EChannel.TapTap, ProductCode);
+            Request_Login_QuickSDK(mChannelUID, mUserInfo.token, (EChannel)mChannelID, ProductCode);
 			Debug.Log(string.Format("OnQuickSdkLoginSuccess, userInfo.uid: {0}\nuserInfo.userName: {1}\n", userInfo.uid, userInfo.userName));
         }
 
