@@ -95,6 +95,8 @@ namespace DiceClient
 		public override void OnFinishedPopupHide()
 		{
 			base.OnFinishedPopupHide();
+			// A claim-all run stops with the hidden dialog, so the next opening can start one.
+			mIsGetAll = false;
 			MonoSingleton<UIMgr>.Instance.PopUI();
 		}
 
@@ -207,6 +209,9 @@ namespace DiceClient
 		#region OnButtonClicked
         public void OnBtnGetAll()
         {
+			if (mIsGetAll)
+				return;
+
 			mIsGetAll = true;
 			lGetAllItem.Clear();
 			StartCoroutine(IEGetAllPost());
