@@ -94,8 +94,15 @@ namespace DiceClient
 				goTutorialTouch.transform.position = goBtn.transform.position;
 			}
 
-			// Money is added even in gold mode, where the delta comes from the gold values.
-			GameMgr.Instance.MyInfo.Money += varationCoin;
+			// The delta is added to gold in gold mode and to money otherwise.
+			if(false == GameMgr.Instance.IsGoldMode())
+			{
+				GameMgr.Instance.MyInfo.Money += varationCoin;
+			}
+			else
+			{
+				GameMgr.Instance.MyInfo.AddGold(varationCoin);
+			}
 		}
 
 		#region Sound Coroutine
