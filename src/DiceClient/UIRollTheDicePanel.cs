@@ -281,9 +281,11 @@ namespace DiceClient
                         (int)currentActiveSkillPawn.Owner.Mana, -1));
                 }
 
-                // Relies on currentActiveSkillPawn being non-null here; the null check above
-                // covers only the mana highlight.
-                currentActiveSkillPawn = currentPlayer.GetNextSkillFirstPawn(currentActiveSkillPawn.Index);
+                // With no current skill pawn, the choice starts again from the first active one.
+                if (currentActiveSkillPawn == null)
+                    currentActiveSkillPawn = currentPlayer.GetActiveSkillFirstPawn();
+                else
+                    currentActiveSkillPawn = currentPlayer.GetNextSkillFirstPawn(currentActiveSkillPawn.Index);
                 if (currentActiveSkillPawn == null)
                     return;
 
