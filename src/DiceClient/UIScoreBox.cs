@@ -121,9 +121,9 @@ namespace DiceClient
 
                     spMissionBox.color = grayColor;
 
-                    // emptyMsg is not reset here, so the popup shows whatever message was set
-                    // last, or an empty one if none was.
+                    // The popup tells the player that missions are still lacking.
                     bEmpty = true;
+                    this.emptyMsg = string.Format(NJGLocalization.Get("ui_message_missionbox_lack_count"), 20);
                 }
             }
             else
