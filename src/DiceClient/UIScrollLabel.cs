@@ -23,7 +23,8 @@ namespace DiceClient
 
 		void Start()
 		{
-			text = "https://search.naver.com";
+			if (mText == null)
+				text = "https://search.naver.com";
 		}
 
 		public string text
