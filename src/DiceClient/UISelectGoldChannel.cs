@@ -72,6 +72,11 @@ namespace DiceClient
 				DateTime closeTime = _closeTime.ToLocalTime();
 
 				// Time zone conversion can push a time onto day 1 or 3. It is moved back to day 2.
+				if (nowTime.Day < day)
+					nowTime = nowTime.AddDays(1);
+				else if (nowTime.Day > day)
+					nowTime = nowTime.Subtract(dayTimeSpan);
+
 				if (openTime.Day < day)
 					openTime = openTime.AddDays(1);
 				else if (openTime.Day > day)
@@ -84,7 +89,11 @@ namespace DiceClient
 
 				// A window that crosses midnight, such as 22:00 to 02:00, ends on the next day.
 				if (closeTime < openTime)
+				{
 					closeTime = closeTime.AddDays(1);
+					if (nowTime < openTime)
+						nowTime = nowTime.AddDays(1);
+				}
 
 				// Both ends are excluded: at exactly the open or close second the channel counts
 				// as shut.
