@@ -39,6 +39,7 @@ public class UISwitchLabel : MonoBehaviour
 		tweenRot.enabled = false;
 		StopCoroutine("IEPlay");
 		StopCoroutine("IESwitchText");
+		CancelInvoke("OnFinishRotate");
 	}
 
 	public void SetText(string t1, string t2)
