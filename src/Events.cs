@@ -50,7 +50,7 @@ public class Events : MonoBehaviour
 		{
 			// Uses Equals(null) so that a destroyed Unity object counts as gone; Sweep removes
 			// handlers for which this is false.
-			get	{ return (method != null) && !method.Target.Equals(null); }
+			get	{ return (method != null) && (method.Target == null || !method.Target.Equals(null)); }
 		}
 
 		public override void Invoke()
@@ -77,7 +77,7 @@ public class Events : MonoBehaviour
 
 		public override bool valid
 		{
-			get	{ return (method != null) && !method.Target.Equals(null); }
+			get	{ return (method != null) && (method.Target == null || !method.Target.Equals(null)); }
 		}
 
 		public override void Invoke()
@@ -96,13 +96,17 @@ public class Events : MonoBehaviour
 
 		public override void SetParam1<P1>(P1 param)
 		{
-			// The match must be exact: passing a derived type, or int where long is expected,
-			// leaves the old parameter in place and can replay the previous call's value.
-			if (typeof(P1) == typeof(T))
+			// A derived type is accepted; any other type, such as int where long is expected,
+			// clears the parameter so the handler is skipped.
+			if (param is T)
 			{
 				// The value stays stored after the call and is reused if a later Invoke does not
 				// overwrite it.
 				mParam = param;
+			}
+			else
+			{
+				mParam = null;
 			}
 		}
 	}
@@ -117,7 +121,7 @@ public class Events : MonoBehaviour
 
 		public override bool valid
 		{
-			get	{ return (method != null) && !method.Target.Equals(null); }
+			get	{ return (method != null) && (method.Target == null || !method.Target.Equals(null)); }
 		}
 		public override void Invoke()
 		{
@@ -133,17 +137,25 @@ public class Events : MonoBehaviour
 
 		public override void SetParam1<P1>(P1 param)
 		{
-			if (typeof(P1) == typeof(T1))
+			if (param is T1)
 			{
 				mParam1 = param;
+			}
+			else
+			{
+				mParam1 = null;
 			}
 		}
 
 		public override void SetParam2<P2>(P2 param)
 		{
-			if (typeof(P2) == typeof(T2))
+			if (param is T2)
 			{
 				mParam2 = param;
+			}
+			else
+			{
+				mParam2 = null;
 			}
 		}
 	}
@@ -159,7 +171,7 @@ public class Events : MonoBehaviour
 
 		public override bool valid
 		{
-			get	{ return (method != null) && !method.Target.Equals(null); }
+			get	{ return (method != null) && (method.Target == null || !method.Target.Equals(null)); }
 		}
 		public override void Invoke()
 		{
@@ -175,25 +187,37 @@ public class Events : MonoBehaviour
 
 		public override void SetParam1<P1>(P1 param)
 		{
-			if (typeof(P1) == typeof(T1))
+			if (param is T1)
 			{
 				mParam1 = param;
+			}
+			else
+			{
+				mParam1 = null;
 			}
 		}
 
 		public override void SetParam2<P2>(P2 param)
 		{
-			if (typeof(P2) == typeof(T2))
+			if (param is T2)
 			{
 				mParam2 = param;
+			}
+			else
+			{
+				mParam2 = null;
 			}
 		}
 
 		public override void SetParam3<P3>(P3 param)
 		{
-			if (typeof(P3) == typeof(T3))
+			if (param is T3)
 			{
 				mParam3 = param;
+			}
+			else
+			{
+				mParam3 = null;
 			}
 		}
 	}
@@ -366,9 +390,9 @@ public class Events : MonoBehaviour
 		if (mHandlers.TryGetValue(type, out targets))
 		{
 			Sweep(targets);
-			// If a handler subscribes or unsubscribes on this type during the call, the list
-			// changes and the foreach throws.
-			foreach(var item in targets)
+			// Iterates a copy, so a handler that subscribes or unsubscribes on this type during
+			// the call does not disturb this pass.
+			foreach(var item in targets.ToArray())
 			{
 				item.SetParam1<T>(param);
 				item.Invoke();
@@ -382,7 +406,7 @@ public class Events : MonoBehaviour
 		if (mHandlers.TryGetValue(type, out targets))
 		{
 			Sweep(targets);
-			foreach(var item in targets)
+			foreach(var item in targets.ToArray())
 			{
 				item.SetParam1<T1>(param1);
 				item.SetParam2<T2>(param2);
@@ -397,7 +421,7 @@ public class Events : MonoBehaviour
 		if (mHandlers.TryGetValue(type, out targets))
 		{
 			Sweep(targets);
-			foreach(var item in targets)
+			foreach(var item in targets.ToArray())
 			{
 				item.SetParam1<T1>(param1);
 				item.SetParam2<T2>(param2);
