@@ -572,9 +572,9 @@ public class FrameSampler
         float incY = (1.0f / desetHeight);
 
         for (int px = 0; px < rpixels.Length; px ++) {
-            // px runs row by row. With destWidth 100, px 250 is x 50 and y 2, sampled at u 0.5 and
-            // v 0.02.
-            rpixels[px] = source.GetPixelBilinear (incX * (float)(px % destWidth), incY * (Mathf.Floor(px / destWidth)));
+            // px runs row by row. With destWidth 100 and desetHeight 100, px 250 is x 50 and y 2,
+            // sampled at the pixel centre, u 0.505 and v 0.025.
+            rpixels[px] = source.GetPixelBilinear (incX * ((float)(px % destWidth) + 0.5f), incY * (Mathf.Floor(px / destWidth) + 0.5f));
         }
 
         result.SetPixels (rpixels, 0);
