@@ -1,6 +1,6 @@
 // Stand-in for the game's battle server: one match. The human seat is the client; the other seats
-// are played by the server with plain choices. The match runs on its own thread as
-// shared/protocol.txt section 3 gives it: loading end, ordering cards, then turns (begin turn,
+// are played by the server with plain choices. The match runs on its own thread in the
+// protocol's order: loading end, ordering cards, then turns (begin turn,
 // mana, ask dice, dice number, before-move chance card, ask move, the carriage move, kills,
 // combines, goals, mines, springs, chance boxes, after-move chance card, dice end, end turn),
 // skills, item cards, the keep-card question, relayed emotes, and the end of the match.

@@ -8,7 +8,7 @@
 // (GameObject.Placeholder / GameObject.Template). Its scripts never run; Instantiate makes live
 // copies in the active scene.
 //
-// Placeholder art (PLAN.md "Missing art"): GameObject.Placeholder(name) makes a template that
+// Placeholder art: GameObject.Placeholder(name) makes a template that
 // stands for a prefab whose content is unknown. An object counts as placeholder when it or one of
 // its parents was made as one; clones of a placeholder are placeholders too. On a placeholder:
 //   - GetComponent<T>, GetComponent(Type) and GetComponentInChildren<T> of a concrete component
