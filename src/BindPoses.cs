@@ -79,11 +79,12 @@ public class BindPoses : MonoBehaviour
 		};
 
 		AnimationClip clip = new AnimationClip();
+		// A clip built at runtime must be legacy to take a curve and to play through the
+		// Animation component.
+		clip.legacy = true;
 		// "Lower" is a child path relative to this object. The curve moves that bone along z from
 		// 0 to 3 and back over 2 seconds, displacing only the bottom edge.
 		clip.SetCurve("Lower", typeof(Transform), "m_LocalPosition.z", curveMove);
-		// A clip built at runtime must be legacy to play through the Animation component.
-		clip.legacy = true;
 		clip.wrapMode = WrapMode.Loop;
 
 		// Play!
