@@ -150,9 +150,8 @@ namespace DiceClient
         }
 
         /// <summary>
-        /// Returns false as soon as one occupied slot holds a character other than the deck's ID
-        /// for that slot; empty slots are skipped, so a slot emptied in the deck but still holding
-        /// a pawn is not treated as a change.
+        /// Returns false as soon as one slot holds a character other than the deck's ID for that
+        /// slot; a slot with no pawn counts as -1, the deck's empty slot.
         /// </summary>
         private bool IsSameLoadedPawnNDeck() 
         {
@@ -165,10 +164,8 @@ namespace DiceClient
             // lPawn; lPawn must already be loaded, since a null array throws here.
             for (int i = 0; i < lPawn.Length; i++) 
             {
-                if (lPawn[i] == null) 
-                    continue;
-
-                if (lPawn[i].CharacterID != di.characterIDs[i]) 
+                int loadedID = (lPawn[i] == null) ? -1 : lPawn[i].CharacterID;
+                if (loadedID != di.characterIDs[i]) 
                 {
                     ret = false;
                     break;

@@ -79,6 +79,12 @@ namespace DiceClient.Tests
             Assert.Equal(1, Me.GetDeck().slot);
             Assert.Contains("[character] 4", Screen);
             Assert.DoesNotContain("[character] 7", Screen);
+
+            // A slot emptied, then filled again, loads its pawn again.
+            Play("call LobbyServerProxy.ReqDeckSetCharacter 1 2 -1", "call UILobby.OnBtnuiTeamMgrDlgOpen", "call UITeamMgr.OnBtnClose");
+            Assert.DoesNotContain("[character] 6", Screen);
+            Play("call LobbyServerProxy.ReqDeckSetCharacter 1 2 6", "call UILobby.OnBtnuiTeamMgrDlgOpen", "call UITeamMgr.OnBtnClose");
+            Assert.Contains("[character] 6", Screen);
         }
 
         [Fact]
