@@ -728,8 +728,8 @@ namespace DiceClient
 
                     // Slots 1 and 2 of the deck in use are filled when empty and a free character
                     // is there, and each request adds one to the counter. OnDeckSetCharacter
-                    // subtracts one only on a success response, and this coroutine waits until the
-                    // counter reaches 0.
+                    // subtracts one on each response, and this coroutine waits until the counter
+                    // reaches 0.
                     mResDeckCharaSetCount = 0;
                     UserInfo.sDeckInfo deck = MonoSingleton<GameMgr>.Instance.MyInfo.GetDeck();
                     if (deck.characterIDs[1] <= 0 && noEquipChara_1 != -1)
@@ -774,8 +774,7 @@ namespace DiceClient
                         bReqCharaDice = true;
                         ReqUnregCharaDice();
                         // bReqCharaDice is cleared by ReqUnregCharaDice once both queues are
-                        // empty. That happens only after each create response comes back with
-                        // success.
+                        // empty. That happens only after each create response has come back.
                         while (bReqCharaDice)
                         {
                             yield return null;
@@ -797,8 +796,8 @@ namespace DiceClient
         private bool bReqCharaDice;
         /// <summary>
         /// Sends one queued create at a time, characters before dice. The matching On*Create
-        /// handler calls this again after success, so the queue drains one request and one response
-        /// at a time. With nothing left, it clears bReqCharaDice.
+        /// handler calls this again after each response, so the queue drains one request and one
+        /// response at a time. With nothing left, it clears bReqCharaDice.
         /// </summary>
         private void ReqUnregCharaDice()
         {
@@ -945,6 +944,8 @@ namespace DiceClient
             }
             else
             {
+                // A refused create still moves the chain on, so its waiting coroutine ends.
+                if (bReqCharaDice) ReqUnregCharaDice();
                 MonoSingleton<UIMgr>.Instance.ShowNetErrorPopup(v.errorCode, delegate() {
                     if (MonoSingleton<UIMgr>.Instance.GetCurrentUI<UIDialog>() != null)
                         MonoSingleton<UIMgr>.Instance.GetCurrentUI<UIDialog>().OnInit();
@@ -1069,6 +1070,8 @@ namespace DiceClient
             }
             else
             {
+                // A refused create still moves the chain on, so its waiting coroutine ends.
+                if (bReqCharaDice) ReqUnregCharaDice();
                 MonoSingleton<UIMgr>.Instance.ShowNetErrorPopup(v.errorCode, delegate() {
                     if (MonoSingleton<UIMgr>.Instance.GetCurrentUI<UIDialog>() != null)
                         MonoSingleton<UIMgr>.Instance.GetCurrentUI<UIDialog>().OnInit();
@@ -1161,9 +1164,10 @@ namespace DiceClient
             v.errorCode = Helper.ReadUShort(br);
             v.req = Helper.ReadStruct<ReqDeckSetCharacter>(br);
 
+            // Every response, a refusal too, counts off one request of the log-in's deck check.
+            mResDeckCharaSetCount--;
             if (v.errorCode == 0)
             {
-                mResDeckCharaSetCount--;
                 UserInfo mv = MonoSingleton<GameMgr>.Instance.MyInfo;
                 UserInfo.sDeckInfo temp = mv.GetDeck();
                 // When there is no deck, the handler returns without raising the event. The

@@ -71,6 +71,26 @@ namespace DiceClient.Tests
         }
 
         [Fact]
+        public void ADeckFillAndACardCreateThatTheServerRefusesAtLogInStillReachTheLobby()
+        {
+            // Slot 1 of the deck is empty, and the account has a piece of a character it lacks.
+            DiceServer.Account a = LobbyTests.Account(servers, "refused-alice", x => { x.Deck(0).characterIDs[1] = -1; x.AddPieces(10009, 1); });
+            GameRun.ToLogin();
+            GameRun.Do("type ipUserID refused-alice");
+            GameRun.Do("call UILogin.OnBtnNext");
+            Assert.True(GameRun.RunUntil(() => MonoSingleton<GameMgr>.Instance.MyInfo?.GetMaterialCount(10009) > 0, 30f));
+            // Between the user info and the requests it leads to, the server loses the spare
+            // character and the piece, so it refuses both.
+            lock (servers.Store.Sync)
+            {
+                a.Characters.RemoveAll(x => x.ID == 5 || x.ID == 7);
+                a.AddPieces(10009, -1);
+            }
+            Assert.True(GameRun.RunUntil(() => GameRun.Scene == "Lobby" && UnityEngine.Object.FindObjectOfType<UILobby>() != null, 30f));
+            Assert.False(MonoSingleton<GameMgr>.Instance.MyInfo.ContainCharacter(9));
+        }
+
+        [Fact]
         public void LogOutFromTheOptionsReturnsToLogin()
         {
             Assert.True(GameRun.LogIn("logout-alice"));
