@@ -287,8 +287,9 @@ namespace DiceClient
 
         private void DoSocketCompleted(object sender, SocketAsyncEventArgs e)
         {
-            // Success is judged from socket.Connected rather than from e.SocketError.
-            if (this.socket.Connected)
+            // Success is judged from socket.Connected rather than from e.SocketError. A socket
+            // closed while the connect was pending counts as a failed connect.
+            if (this.socket != null && this.socket.Connected)
             {
                 Events.Invoke(EventEnum.OnSocketConnected);
             }

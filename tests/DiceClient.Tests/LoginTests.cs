@@ -91,6 +91,16 @@ namespace DiceClient.Tests
         }
 
         [Fact]
+        public void AConnectClosedBeforeItCompletesIsReportedAsFailed()
+        {
+            GameRun.ToLogin();
+            bool failed = false;
+            MonoSingleton<ServerProxyMgr>.Instance.ConnectServer(ServerProxyMgr.eType.Login, null, () => failed = true);
+            MonoSingleton<ServerProxyMgr>.Instance.LoginServerProxy.Close();
+            Assert.True(GameRun.RunUntil(() => failed, 5f));
+        }
+
+        [Fact]
         public void LogOutFromTheOptionsReturnsToLogin()
         {
             Assert.True(GameRun.LogIn("logout-alice"));
