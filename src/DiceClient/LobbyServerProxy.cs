@@ -939,18 +939,17 @@ namespace DiceClient
                 {
                     mv.SubMaterialInfo(charData.CharacterPiece, 1);
                 }
-
-                if (bReqCharaDice) ReqUnregCharaDice();
             }
             else
             {
-                // A refused create still moves the chain on, so its waiting coroutine ends.
-                if (bReqCharaDice) ReqUnregCharaDice();
                 MonoSingleton<UIMgr>.Instance.ShowNetErrorPopup(v.errorCode, delegate() {
                     if (MonoSingleton<UIMgr>.Instance.GetCurrentUI<UIDialog>() != null)
                         MonoSingleton<UIMgr>.Instance.GetCurrentUI<UIDialog>().OnInit();
                 });
             }
+
+            // Every response, a refusal too, moves the chain on, so its waiting coroutine ends.
+            if (bReqCharaDice) ReqUnregCharaDice();
         }
         #endregion WS_CHARACTER_CREATE
 
@@ -1065,18 +1064,17 @@ namespace DiceClient
                 {
                     mv.SubMaterialInfo(diceData.DicePiece, 1);
                 }
-
-                if (bReqCharaDice) ReqUnregCharaDice();
             }
             else
             {
-                // A refused create still moves the chain on, so its waiting coroutine ends.
-                if (bReqCharaDice) ReqUnregCharaDice();
                 MonoSingleton<UIMgr>.Instance.ShowNetErrorPopup(v.errorCode, delegate() {
                     if (MonoSingleton<UIMgr>.Instance.GetCurrentUI<UIDialog>() != null)
                         MonoSingleton<UIMgr>.Instance.GetCurrentUI<UIDialog>().OnInit();
                 });
             }
+
+            // Every response, a refusal too, moves the chain on, so its waiting coroutine ends.
+            if (bReqCharaDice) ReqUnregCharaDice();
         }
         #endregion WS_DICE_CREATE
 
